@@ -1,0 +1,9 @@
+namespace Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Report.Windows
+{
+    /// <summary>
+    /// It holds no members, so an instance carries no data.
+    /// </summary>
+    public class ServerInfoClass
+    {
+    }
+}

@@ -1,0 +1,69 @@
+using Zentelix.EsClient.Appilication;
+using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup;
+using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
+using Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup;
+using NLog;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+
+namespace Zentelix.EsPlugin.SmartMonitor.InfoPlugin.Backup
+{
+    /// <summary>
+    /// Scheduled plugin that collects database backup info, publishes it and returns it as JSON.
+    /// </summary>
+    public class MsSql : IPlugin
+    {
+        private static Logger InfoLogger = LogManager.GetLogger("InfoFile");
+        private static Logger ErrorLogger = LogManager.GetLogger("ErrorFile");
+
+
+        public PluginExecuteContext PluginExecuteContext { get; set; }
+
+
+        public PluginExecuteResult Execute()
+        {
+            try
+            {
+                // Stays an empty list if GetInfo throws, so the return below yields "[]".
+                List<MsSqlInfoClass> response = new List<MsSqlInfoClass>();
+
+                try
+                {
+                    Stopwatch sw = new Stopwatch();
+                    sw.Start();
+
+                    response = new MsSqlInfoControl().GetInfo();
+
+                    // Published without checking for entries, so an empty list is still sent.
+                    MqttHelper mqttHelper = new MqttHelper();
+
+                    mqttHelper.ChannelPath = "Data/Backup/MsSqlInfo";
+                    mqttHelper.infos = response;
+
+                    // The push runs on its own thread and is not awaited.
+                    Thread trd_MqttHelper = new Thread(new ThreadStart(mqttHelper.PushToMQTT));
+                    trd_MqttHelper.Start();
+                    Thread.Sleep(0);
+
+                    TimeSpan ts = sw.Elapsed;
+                    InfoLogger.Debug($"Backup.Info.MsSQL 共花費{ts.TotalSeconds}秒");
+                }
+                catch (Exception ex)
+                {
+                    new DbActionControl().ExceptionLog(ex);
+                }
+
+                // The success flag is false on every path.
+                return new PluginExecuteResult(false, SerializationUtils.JsonSerialization(response));
+            }
+            catch (Exception ex)
+            {
+                // Reached only if serialization or exception logging throws.
+                ErrorLogger.Error(ex);
+                return new PluginExecuteResult(false, "Error.");
+            }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using Zentelix.EsClient.Appilication;
+using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
+using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
+using NLog;
+
+namespace Zentelix.EsPlugin.SmartMonitor.InfoPlugin
+{
+    /// <summary>
+    /// FW-工作資訊監控
+    /// </summary>
+    [Serializable]
+    public class Firewall : IPlugin
+    {
+        /// <summary>
+        /// Logger+
+        /// </summary>
+        private static readonly Logger InfoLogger = LogManager.GetLogger("InfoFile");
+        private static readonly Logger ErrorLogger = LogManager.GetLogger("ErrorFile");
+
+        /// <summary>
+        /// 外掛執行時的上下文資訊，有會話ID、目錄物理上下文，以及業務上下文物件
+        /// </summary>
+        public PluginExecuteContext PluginExecuteContext { get; set; }
+
+        /// <summary>
+        /// Collects firewall working data. It always returns false with the records as JSON.
+        /// </summary>
+        public PluginExecuteResult Execute()
+        {
+            try
+            {
+                var record = new List<FirewallInfoClass>();
+                try
+                {
+                    Stopwatch sw = new Stopwatch();
+                    sw.Start();
+
+                    // 取得FW工作資訊
+                    record = new FirewallInfoControl().GetInfo();
+                    //PushToMQTT
+                    var mqtt = new MqttHelper
+                    {
+                        ChannelPath = "Data/Firewall/WorkingInfo",
+                        infos = record
+                    };
+                    var operationThread = new System.Threading.Thread(mqtt.PushToMQTT);
+                    operationThread.Start();
+                    System.Threading.Thread.Sleep(0);
+
+                    sw.Stop();
+                    TimeSpan ts = sw.Elapsed;
+                    InfoLogger.Debug($"Firewall.Info.All 共花費{ts.TotalSeconds}秒");
+                }
+                catch (Exception ex)
+                {
+                    // The failure is logged and swallowed, so the records are still serialized
+                    // below.
+                    new DbActionControl().ExceptionLog(ex);
+                }
+
+                return new PluginExecuteResult(false, SerializationUtils.JsonSerialization(record));
+            }
+            catch (Exception ex)
+            {
+                ErrorLogger.Error(ex);
+                return new PluginExecuteResult(false, "Error.");
+            }
+        }
+    }
+}

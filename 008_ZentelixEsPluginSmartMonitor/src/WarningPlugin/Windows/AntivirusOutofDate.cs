@@ -1,0 +1,18 @@
+using Zentelix.EsClient.Appilication;
+using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
+using Newtonsoft.Json;
+
+namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Windows
+{
+    /// <summary>
+    /// Not an IPlugin, and it has no behaviour, so nothing runs it as a check.
+    /// </summary>
+    public class AntivirusOutofDate
+    {
+        public AntivirusOutofDate()
+        {
+        }
+    }
+}

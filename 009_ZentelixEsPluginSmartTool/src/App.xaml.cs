@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace Zentelix.EsPlugin.SmartTool
+{
+    /// <summary>
+    /// App.xaml 的互動邏輯
+    /// </summary>
+    public class App : Application
+    {
+    }
+}
