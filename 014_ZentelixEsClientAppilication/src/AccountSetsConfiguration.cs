@@ -35,6 +35,7 @@ namespace Zentelix.EsClient.Appilication
         public bool NoDatabase { get; set; }
     }
 
+#if ACCOUNT_SETS_CONFIGURATION // needs MathUtils.DECode, another product's decoder; nothing calls it
     internal sealed class AccountSetsConfiguration
     {
         static AccountSetsConfiguration()
@@ -265,6 +266,7 @@ namespace Zentelix.EsClient.Appilication
             return string.Empty;
         }
     }
+#endif
 
     public sealed class DBSetting
     {

@@ -87,11 +87,11 @@ namespace Zentelix.EsClient.Appilication
 
         private string EncryptionPwd(string pwd)
         {
-            return DESHelper.Encrypt(pwd);
+            return DESEncrypt.Encrypt(pwd);
         }
         private string DecryptionPwd(string pwd)
         {
-            return DESHelper.Decrypt(pwd);
+            return DESEncrypt.Decrypt(pwd);
         }
 
     }

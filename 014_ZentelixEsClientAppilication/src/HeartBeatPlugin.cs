@@ -10,7 +10,7 @@ namespace Zentelix.EsClient.Appilication
 	/// Reports licence, device and address details. Scheduled runs and remote calls return the same
 	/// JSON.
 	/// </summary>
-	internal class HeartBeatPlugin
+	public class HeartBeatPlugin
         :IRemotePlugin
 	{
         internal const string TYPE_KEY="HeartBeat";

@@ -82,5 +82,10 @@ namespace Zentelix.EsClient.Appilication
         EsCloudNotFound,
         /// <summary>Cloud api handle error.</summary>
         EsCloudError,
+        /// <summary>Cloud api refused the access token.</summary>
+        Unauthorize,
+        /// <summary>The success value under the names other callers use.</summary>
+        Success = OK,
+        Successful = OK,
     }
 }

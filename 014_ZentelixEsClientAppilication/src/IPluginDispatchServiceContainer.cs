@@ -6,7 +6,7 @@ namespace Zentelix.EsClient.Appilication
     /// <summary>
     /// Hosts plugin dispatch; ProductCustomData is shared data with untyped values.
     /// </summary>
-    interface IPluginDispatchServiceContainer
+    public interface IPluginDispatchServiceContainer
     {
         Dictionary<string, Object> ProductCustomData { get; set; }
         Boolean IsStarted { get; }

@@ -124,7 +124,7 @@ namespace Zentelix.EsClient.Appilication
                     EventingBasicConsumer = new EventingBasicConsumer(_mMQ_Channel);
                     EventingBasicConsumer.Received += (_, args) =>
                     {
-                        byte[] buffer = args.Body;
+                        byte[] buffer = args.Body.ToArray();
                         // The message body is Base64 text that wraps UTF-8 JSON.
                         buffer = Convert.FromBase64String(Encoding.UTF8.GetString(buffer));
                         string s = Encoding.UTF8.GetString(buffer);

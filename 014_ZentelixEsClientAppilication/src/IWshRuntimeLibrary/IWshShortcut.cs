@@ -9,7 +9,6 @@ namespace IWshRuntimeLibrary
     /// COM interop definition of the Windows Script Host shortcut object; the Guid and DispIds must
     /// match the COM interface.
     /// </summary>
-    [TypeIdentifier]
     [DefaultMember("FullName")]
     [Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
     [ComImport]
