@@ -40,7 +40,7 @@ namespace Zentelix.EsClient.Appilication
                 string line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} [{1}] {2}{3}", DateTime.Now, kind, content, Environment.NewLine);
                 lock (_lock)
                 {
-                    File.AppendAllText(path, line, Encoding.UTF8);
+                    File.AppendAllText(path, line, new UTF8Encoding(false));
                 }
             }
             catch (Exception)

@@ -29,6 +29,9 @@ namespace Zentelix.EsClient.Appilication
         Error,
 
         [Description("严重错误")]
-        Fatal
+        Fatal,
+
+        [Description("正常")]
+        Normal
     }
 }
