@@ -502,7 +502,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                         if (device.Operator == "I" && !string.IsNullOrEmpty(device.Ip) && device.Ip != "0.0.0.0")
                         {
 
-                            sql = "Insert Into DeviceRecords Values(@ID, @Ip, @Port, @Acc, @Pwd,  @No, @Model, @Placement, @CreateDateTime, @ModifyDateTime);";
+                            sql = "Insert Into DeviceRecords(ID, Ip, Port, Acc, Pwd, No, Model, Placement, CreateDateTime, ModifyDateTime) Values(@ID, @Ip, @Port, @Acc, @Pwd,  @No, @Model, @Placement, @CreateDateTime, @ModifyDateTime);";
 
                         }
                         if (device.Operator == "U")
@@ -591,7 +591,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
         /// 取得設備列表
         /// </summary>
         /// <returns>設備列表</returns>
-        private List<DeviceInfoClass.Row> LoadDevices()
+        public List<DeviceInfoClass.Row> LoadDevices()
         {
             // An empty cached list also counts as a miss, so an empty DeviceRecords table is read
             // on every call.

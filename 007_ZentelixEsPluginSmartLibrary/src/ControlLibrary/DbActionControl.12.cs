@@ -126,7 +126,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                         {
                             // This positional insert supplies ten values. The table's leading
                             // columns must line up with this order.
-                            strCommands += @"Insert Into DeviceRecords Values(@ID,@Ip,@Port,@Acc,@Pwd,@No,@Model,@Placement,@CreateDateTime,@ModifyDateTime);";
+                            strCommands += @"Insert Into DeviceRecords(ID,Ip,Port,Acc,Pwd,No,Model,Placement,CreateDateTime,ModifyDateTime) Values(@ID,@Ip,@Port,@Acc,@Pwd,@No,@Model,@Placement,@CreateDateTime,@ModifyDateTime);";
                         }
 
                         //Update

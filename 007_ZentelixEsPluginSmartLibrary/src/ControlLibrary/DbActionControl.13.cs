@@ -4,7 +4,7 @@ using System.Data.SQLite;
 using System.Collections.Generic;
 using System.Linq;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using Dapper;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup;
 

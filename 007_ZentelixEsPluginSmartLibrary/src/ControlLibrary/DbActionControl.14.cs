@@ -3,7 +3,7 @@ using System.Linq;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
 using Dapper;
 using System.Data.SQLite;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Windows;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup;
 
@@ -245,7 +245,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 // 4, the threshold-3 condition applies. If the count is below
                                 // every threshold, the lowest condition is used instead. An empty
                                 // Conditions list would leave tmp null.
-                                var tmp = setting.Conditions.Where(x => output.AlarmValue >= x.AbnormalValue)
+                                var tmp = setting.Conditions.Where(x => (double)output.AlarmValue >= x.AbnormalValue)
                                     .OrderByDescending(x => x.AbnormalValue).FirstOrDefault();
                                 if (tmp == null) tmp = setting.Conditions.OrderBy(x => x.AbnormalValue).FirstOrDefault();
                                 output.AlarmLevel = tmp.WarningLevel;
@@ -353,7 +353,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 // The threshold with the highest AbnormalValue not above the
                                 // failure count wins. If the count is below all thresholds, the
                                 // lowest one is used.
-                                var tmp = setting.Conditions.Where(x => output.AlarmValue >= x.AbnormalValue)
+                                var tmp = setting.Conditions.Where(x => (double)output.AlarmValue >= x.AbnormalValue)
                                     .OrderByDescending(x => x.AbnormalValue).FirstOrDefault();
                                 if (tmp == null) tmp = setting.Conditions.OrderBy(x => x.AbnormalValue).FirstOrDefault();
                                 output.AlarmLevel = tmp.WarningLevel;

@@ -3,10 +3,9 @@ using System.Linq;
 using System.Data.SQLite;
 using Dapper;
 using System.Data;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.GetObject;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Record;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Record;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup.Synology;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup;
 

@@ -1,8 +1,8 @@
 using Dapper;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using AlarmCloud = Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Record;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Record;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup.Synology;
 using System;

@@ -1,10 +1,10 @@
 using Dapper;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
 using System;
 using System.Linq;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Record;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Record;
 using System.Data.SQLite;
 
 namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary

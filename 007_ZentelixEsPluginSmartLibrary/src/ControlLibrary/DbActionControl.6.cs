@@ -37,7 +37,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                         // Both sides are cut to whole minutes as yyyyMMddHHmm numbers, so seconds
                         // never delay an alarm: last alarm at 10:00:50 with AlarmCycle 5 allows a
                         // new one from 10:05:00.
-                        if (decimal.Parse(DateTime.Now.ToString("yyyyMMddHHmm")) >= decimal.Parse(LastAlarmTime.AddMinutes(setting.AlarmCycle).ToString("yyyyMMddHHmm")) && DateTime.Now >= DbActionControl.GetInitDateTime(setting.AlarmCycle))
+                        if (decimal.Parse(DateTime.Now.ToString("yyyyMMddHHmm")) >= decimal.Parse(LastAlarmTime.AddMinutes(setting.AlarmCycle).ToString("yyyyMMddHHmm")) && DateTime.Now >= GetInitDateTime(setting.AlarmCycle))
                         {
                             var querystring = "SELECT RecordDateTime FROM EsxiInfo Where DeviceID = @DeviceID ORDER BY RecordDateTime Desc LIMIT 1;";
                             var LastDataTime = conn.Query<DateTime>(querystring, setting).FirstOrDefault();

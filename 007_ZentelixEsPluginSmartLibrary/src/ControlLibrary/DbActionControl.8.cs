@@ -1,8 +1,7 @@
 using Dapper;
-using Zentelix.EsPlugin.SmartLibrary.Action;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
 using System;
 using System.Data.SQLite;
 using System.Linq;

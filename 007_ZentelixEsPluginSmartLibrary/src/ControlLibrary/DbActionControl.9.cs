@@ -215,7 +215,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
         /// 取得 MsSQL 前一天的維護計畫執行記錄
         /// </summary>
         /// <param name="info">MsSQL 資訊</param>
-        public void CheckData(ref Backup.MsSqlInfoClass info)
+        public void CheckData(ref ClassLibrary.Backup.MsSqlInfoClass info)
         {
             using (SqlConnection conn = new SqlConnection(_connMsSQL(info)))
             {
@@ -247,7 +247,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                                 DATEDIFF(day, plan_log.start_time, GETDATE()) = 1";
 
                     // The plan list replaces info.MaintenancePlans on the passed reference.
-                    info.MaintenancePlans = conn.Query<Backup.MsSqlInfoClass.MaintenancePlan>(Sql).ToList();
+                    info.MaintenancePlans = conn.Query<ClassLibrary.Backup.MsSqlInfoClass.MaintenancePlan>(Sql).ToList();
                     conn.Close();
                 }
                 catch (Exception)
@@ -261,7 +261,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
         /// 寫入 MsSqlInfo.
         /// </summary>
         /// <param name="info">MsSQL info.</param>
-        public void InsertData(Backup.MsSqlInfoClass info)
+        public void InsertData(ClassLibrary.Backup.MsSqlInfoClass info)
         {
             using (SQLiteConnection conn = new SQLiteConnection(_conn))
             {
@@ -276,7 +276,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 
                     // MaintenancePlans must not be null. When it is empty, only the purge is
                     // committed.
-                    foreach (Backup.MsSqlInfoClass.MaintenancePlan item in info.MaintenancePlans)
+                    foreach (ClassLibrary.Backup.MsSqlInfoClass.MaintenancePlan item in info.MaintenancePlans)
                     {
                         var SQL = @"Insert Into MsSqlInfo(InfoID, DeviceID, ServerIP, ServerPort, MaintenancePlanName, MaintenancePlanDescription, MaintenanceStartDateTime, MaintenanceEndDateTime, MaintenanceSucceeded, MaintenanceServerName, RecordUser, RecordDateTime) 
                                   Values(@InfoID, @DeviceID, @ServerIP, @ServerPort, @MaintenancePlanName, @MaintenancePlanDescription, @MaintenanceStartDateTime, @MaintenanceEndDateTime, @MaintenanceSucceeded, @MaintenanceServerName, @RecordUser, @RecordDateTime);";

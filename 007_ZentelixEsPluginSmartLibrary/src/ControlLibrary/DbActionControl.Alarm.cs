@@ -3,8 +3,8 @@ using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
 using System;
 using System.Data.SQLite;
 using System.Linq;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Cloud;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Windows;
 
 namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Text;
 using Dapper;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.MsSQL;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Condition;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.EventLog;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Windows;
 

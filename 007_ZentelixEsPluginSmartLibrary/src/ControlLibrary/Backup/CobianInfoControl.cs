@@ -1,5 +1,5 @@
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using System;
 using System.IO;
 using System.Collections.Generic;

@@ -22,7 +22,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                     var info = new WindowsServerInfoClass();
                     try
                     {
-                        EventLog eventLog = new EventLog("Application");
+                        System.Diagnostics.EventLog eventLog = new System.Diagnostics.EventLog("Application");
                         IPAddress ip = new IPAddress(Dns.GetHostByName(Dns.GetHostName()).AddressList[0].Address);
                         Console.Write("IP=" + ip.ToString());
                         Console.Write("MachineName: {0}", System.Environment.MachineName);
@@ -31,6 +31,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                         {
                             if (log.Source == "Windows Backup" || log.Source == "Microsoft-Windows-Backup")
                             {
+                                info = new WindowsServerInfoClass();
                                 info.IndexID = log.Index;
                                 info.Time = log.TimeGenerated;
                                 info.EntryType = log.EntryType.ToString();

@@ -1,4 +1,4 @@
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.EventLog;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Windows;

@@ -1,5 +1,5 @@
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.RMS;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.HelperLibrary;
 using System;
 using System.Collections.Generic;
