@@ -10,7 +10,7 @@ namespace Zentelix.EsClient.Start
     /// The client service: creates the application's services, registers them with the process's
     /// provider under the interfaces the code asks for, starts them and opens the WCF endpoints.
     /// </summary>
-    internal sealed class ClientHost
+    public sealed class ClientHost
     {
         private const string LogFileName = "EsClientStart";
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using Zentelix.Mars.AutoUpdate;
+using Utils = Zentelix.Mars.AutoUpdate.AutoUpdateUtils;
 
 namespace Zentelix.EsCloud.Install
 {

@@ -3,6 +3,7 @@ namespace Zentelix.EsCloud.Install
     using System;
     using System.IO;
     using System.Text;
+    using Utils = Zentelix.Mars.AutoUpdate.AutoUpdateUtils;
 
     public class SquidInstaller : EsCloudInstallerBase
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Zentelix.EsClient.Appilication;
 
 namespace Zentelix.EsPlugin.Common
 {

@@ -192,6 +192,7 @@ namespace Zentelix.EsPlugin.HR
                     // Positions 0, 1 and 2 are kept. Every later position is deleted. File.Delete
                     // throws if the file is locked or access is denied, and the rest of the
                     // cleanup is then skipped.
+                    patchAddList.Sort(NewestFirst("ZentelixHR.Patch.", "_Add")); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchAddList.Count; iii++)
                     {
                         if (iii > 2)
@@ -244,6 +245,7 @@ namespace Zentelix.EsPlugin.HR
                         }
                     }
                     // Only position 0 is kept. Every other Full archive is deleted.
+                    patchFullList.Sort(NewestFirst("ZentelixHR.Patch.", "_Full")); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchFullList.Count; iii++)
                     {
                         if (iii > 0)
@@ -294,6 +296,7 @@ namespace Zentelix.EsPlugin.HR
                             }
                         }
                     }
+                    patchAdendumAddList.Sort(NewestFirst("ZentelixHR.Ultimate.Patch.", "_Add")); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchAdendumAddList.Count; iii++)
                     {
                         if (iii > 2)
@@ -345,6 +348,7 @@ namespace Zentelix.EsPlugin.HR
                             }
                         }
                     }
+                    patchAdendumFullList.Sort(NewestFirst("ZentelixHR.Ultimate.Patch.", "_Full")); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchAdendumFullList.Count; iii++)
                     {
                         if (iii > 0)
@@ -393,6 +397,7 @@ namespace Zentelix.EsPlugin.HR
                             }
                         }
                     }
+                    patchEsessExeList.Sort(NewestFirst()); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchEsessExeList.Count; iii++)
                     {
                         if (iii > 2)
@@ -440,6 +445,7 @@ namespace Zentelix.EsPlugin.HR
                             }
                         }
                     }
+                    patchEsessPatchName.Sort(NewestFirst()); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchEsessPatchName.Count; iii++)
                     {
                         if (iii > 0)
@@ -489,6 +495,7 @@ namespace Zentelix.EsPlugin.HR
                             }
                         }
                     }
+                    patchEsessPatchName_MAJOR.Sort(NewestFirst("ESSPLUS ", "_Patch")); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchEsessPatchName_MAJOR.Count; iii++)
                     {
                         if (iii > 2)
@@ -541,6 +548,7 @@ namespace Zentelix.EsPlugin.HR
                             }
                         }
                     }
+                    patchLT_EsessPatchName_MAJOR.Sort(NewestFirst("LT ESSPLUS ", "_Patch")); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchLT_EsessPatchName_MAJOR.Count; iii++)
                     {
                         if (iii > 2)
@@ -591,6 +599,7 @@ namespace Zentelix.EsPlugin.HR
                             }
                         }
                     }
+                    patchEsess_Ultimate_PatchName_MAJOR.Sort(NewestFirst("ESSPLUS Ultimate ", "_Patch")); // the swaps above can leave an older version in front
                     for (int iii = 0; iii < patchEsess_Ultimate_PatchName_MAJOR.Count; iii++)
                     {
                         if (iii > 2)
@@ -603,6 +612,20 @@ namespace Zentelix.EsPlugin.HR
 
                 
             }
+        }
+
+        /// <summary>
+        /// Orders names newest first by the four numeric fields left once the group's prefix and suffix are removed.
+        /// </summary>
+        private static Comparison<string> NewestFirst(params string[] strip)
+        {
+            Func<string, Version> version = name =>
+            {
+                foreach (string s in strip) name = name.Replace(s, "");
+                string[] f = name.Split('.');
+                return new Version(Convert.ToInt32(f[0]), Convert.ToInt32(f[1]), Convert.ToInt32(f[2]), Convert.ToInt32(f[3]));
+            };
+            return (x, y) => version(y).CompareTo(version(x));
         }
 
         #endregion IPlugin 成员

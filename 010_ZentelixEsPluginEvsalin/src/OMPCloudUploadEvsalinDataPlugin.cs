@@ -1068,7 +1068,7 @@ namespace Zentelix.EsPlugin.Evsalin
         /// </summary>
         private JToken HttpPostRequestHandler(string url, string content)
         {
-            var request = WebRequest.Create(url);
+            var request = WebRequest.CreateHttp(url);
             request.Method = "POST";
             // The body is UTF-8 encoded, and the response is read back as UTF-8 as well.
             var bytes = Encoding.UTF8.GetBytes(content);

@@ -22,7 +22,8 @@ namespace Zentelix.EsPlugin.Evsalin
         Boss,
         Sales,
         Produces,
-        Finance
+        Finance,
+        None
     }
 
     /// <summary>

@@ -28,6 +28,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
         private const string synologyDiskEntry = "1.3.6.1.4.1.6574.2.1.1";
         private const string synologyRaidEntry = "1.3.6.1.4.1.6574.3.1.1";
         private const string asustorEnterprise = "1.3.6.1.4.1.44738";
+        private const string upsIdent = "1.3.6.1.2.1.33.1.1";
+        private const string upsEstimatedMinutesRemaining = "1.3.6.1.2.1.33.1.2.3.0";
+        private const string upsBatteryTemperature = "1.3.6.1.2.1.33.1.2.7.0";
+        private const string upsOutputPercentLoad = "1.3.6.1.2.1.33.1.4.4.1.5";
         private const decimal GB = 1024m * 1024m * 1024m;
 
         /// <summary>
@@ -87,21 +91,31 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
             {
                 var row = table[index];
                 if (Field(row, 3) == "24" || !first.ContainsKey(index) || !second.ContainsKey(index)) continue;
-                int status = (int)ToDecimal(Field(row, 8));
-                var record = new FlowInfoClass.Record();
+                // ifHighSpeed (Mbit/s) when present, else ifSpeed (bit/s)
+                decimal speed = tableX.ContainsKey(index) && ToDecimal(Field(tableX[index], 15)) > 0 ? ToDecimal(Field(tableX[index], 15)) * 1000000 : ToDecimal(Field(row, 5));
+                var record = FlowRate(first[index], second[index], seconds, speed);
                 record.SourceInfoID = sourceInfoID;
                 record.DeviceNo = deviceNo;
                 record.Descr = Field(row, 2);
-                record.Status = status;
-                record.Received = Math.Round(Math.Max(0, second[index].Key - first[index].Key) / seconds, 2);
-                record.Sent = Math.Round(Math.Max(0, second[index].Value - first[index].Value) / seconds, 2);
-                record.Average = Math.Round((record.Received + record.Sent) / 2, 2);
-                // ifHighSpeed (Mbit/s) when present, else ifSpeed (bit/s)
-                decimal speed = tableX.ContainsKey(index) && ToDecimal(Field(tableX[index], 15)) > 0 ? ToDecimal(Field(tableX[index], 15)) * 1000000 : ToDecimal(Field(row, 5));
-                if (speed > 0) record.Usage = Math.Round(Math.Max(record.Received, record.Sent) * 8 / speed * 100, 2);
+                record.Status = (int)ToDecimal(Field(row, 8));
                 records.Add(record);
             }
             return records;
+        }
+
+        /// <summary>
+        /// 兩次取樣的流量: in/out octet counters (Key/Value) of one interface at two samples taken seconds apart;
+        /// Received/Sent/Average in bytes/second, Usage = the busier direction as % of speed (bit/s).
+        /// A counter that went back (reset or wrap) counts as no traffic.
+        /// </summary>
+        public static FlowInfoClass.Record FlowRate(KeyValuePair<decimal, decimal> first, KeyValuePair<decimal, decimal> second, decimal seconds, decimal speed)
+        {
+            var record = new FlowInfoClass.Record();
+            record.Received = Math.Round(Math.Max(0, second.Key - first.Key) / seconds, 2);
+            record.Sent = Math.Round(Math.Max(0, second.Value - first.Value) / seconds, 2);
+            record.Average = Math.Round((record.Received + record.Sent) / 2, 2);
+            if (speed > 0) record.Usage = Math.Round(Math.Max(record.Received, record.Sent) * 8 / speed * 100, 2);
+            return record;
         }
 
         /// <summary>
@@ -190,7 +204,22 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
         }
 
         /// <summary>
-        /// 比對MIB: the vendor MIB the agent answers to, else HOST_RESOURCES; 0 when the agent has neither,
+        /// UPS (UPS-MIB, RFC 1628): estimated minutes remaining, battery temperature (°C) and the highest
+        /// output load (%) over the output lines
+        /// </summary>
+        public void GetUpsInfo(string ip, int port, string community, out decimal capacity, out decimal temperature, out decimal outputLoad)
+        {
+            var snmp = new SimpleSnmp(ip, port, community);
+            var values = snmp.Get(SnmpVersion.Ver2, new[] { upsEstimatedMinutesRemaining, upsBatteryTemperature }).ToDictionary(x => x.Key.ToString(), x => ToDecimal(x.Value.ToString()));
+            var loads = Walk(snmp, upsOutputPercentLoad).Values.Select(ToDecimal).ToList();
+            if (values.Count == 0 && loads.Count == 0) throw new SnmpException("no UPS-MIB at " + ip);
+            values.TryGetValue(upsEstimatedMinutesRemaining, out capacity);
+            values.TryGetValue(upsBatteryTemperature, out temperature);
+            outputLoad = loads.Count > 0 ? loads.Max() : 0;
+        }
+
+        /// <summary>
+        /// 比對MIB: the vendor MIB (or UPS-MIB) the agent answers to, else HOST_RESOURCES; 0 when the agent has neither,
         /// -1 for a RAID device without volumes
         /// </summary>
         public NetServiceClass.MIB MatchMIB(string ip, int port, string community, int deviceNo)
@@ -199,6 +228,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
             if (Table(snmp, qnapVolumeEntry).Count > 0 || Table(snmp, qnapDiskEntry).Count > 0) return NetServiceClass.MIB.QNAP_NAS;
             if (Table(snmp, synologyRaidEntry).Count > 0 || Table(snmp, synologyDiskEntry).Count > 0) return NetServiceClass.MIB.SYNOLOGY_RAID;
             if (Walk(snmp, asustorEnterprise).Count > 0) return NetServiceClass.MIB.ASUSTOR_DISK;
+            if (Walk(snmp, upsIdent).Count > 0) return NetServiceClass.MIB.UPS_RFC1628;
             var storages = Table(snmp, hrStorageEntry);
             if (storages.Count == 0) return (NetServiceClass.MIB)0;
             if (deviceNo == (int)DeviceInfoClass.Item.Raid && !storages.Values.Any(x => Field(x, 2) == hrStorageFixedDisk)) return (NetServiceClass.MIB)(-1);

@@ -57,6 +57,8 @@ namespace Zentelix.EsPlugin.Evsalin.Implement
                         requestStream.Close();
                     }
                 }
+                else
+                    request.ContentLength = 0;
 
                 // The response is always decoded as UTF-8, whatever charset the server reports.
                 using (WebResponse webResponse = request.GetResponse())

@@ -1,0 +1,85 @@
+using System;
+using System.Collections;
+using System.Configuration.Install;
+using System.Diagnostics;
+using System.IO;
+using System.ServiceProcess;
+using Xunit;
+
+namespace Update.Tests
+{
+    /// <summary>
+    /// Setup.exe run from a new version folder, against the service-manager stand-in
+    /// (SERVICE_STATE_DIR) and the client service exe.
+    /// </summary>
+    public class SetupTests : IDisposable
+    {
+        private const string ServiceName = "Zentelix.EsCloud.EsClient";
+        private const string ServiceExe = "Zentelix.EsClient.Start.exe";
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "Update.Tests-" + Guid.NewGuid().ToString("N"));
+
+        public SetupTests()
+        {
+            Environment.SetEnvironmentVariable("SERVICE_STATE_DIR", Path.Combine(_dir, "services"));
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                var service = new ServiceController(ServiceName);
+                if (service.Status != ServiceControllerStatus.Stopped)
+                {
+                    service.Stop();
+                    for (int i = 0; i < 80 && service.Status != ServiceControllerStatus.Stopped; i++)
+                    {
+                        System.Threading.Thread.Sleep(250);
+                    }
+                }
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            Directory.Delete(_dir, true);
+        }
+
+        private string Version(string name) => Path.Combine(_dir, "root", name);
+
+        [Fact]
+        public void SetupReplacesTheServiceWithTheNewVersionAndPrunesOldFolders()
+        {
+            // The running version 1.0.0.0002 is installed; 1.0.0.0001 is an older leftover.
+            Directory.CreateDirectory(Version("1.0.0.0001"));
+            Directory.CreateDirectory(Version("1.0.0.0002"));
+            Directory.CreateDirectory(Version("1.0.0.0003"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ServiceExe), Path.Combine(Version("1.0.0.0002"), ServiceExe));
+            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+            {
+                File.Copy(file, Path.Combine(Version("1.0.0.0003"), Path.GetFileName(file)));
+            }
+            using (var installer = new AssemblyInstaller(Path.Combine(Version("1.0.0.0002"), ServiceExe), new string[0]))
+            {
+                installer.Install(new Hashtable());
+            }
+
+            var info = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\"", Path.Combine(Version("1.0.0.0003"), "Setup.exe"), Version("1.0.0.0002"), Version("1.0.0.0003")))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            using (var setup = Process.Start(info))
+            {
+                setup.StandardOutput.ReadToEnd();
+                Assert.True(setup.WaitForExit(120000));
+                Assert.Equal(0, setup.ExitCode);
+            }
+
+            string log = File.ReadAllText(Directory.GetFiles(Path.Combine(_dir, "root", "Logs"), "Update.log", SearchOption.AllDirectories)[0]);
+            Assert.Contains("ImagePath=" + Path.Combine(Version("1.0.0.0003"), ServiceExe), File.ReadAllText(Path.Combine(_dir, "services", ServiceName + ".service")));
+            Assert.Contains("StartService:Running", log);
+            Assert.False(Directory.Exists(Version("1.0.0.0001")));
+            Assert.True(Directory.Exists(Version("1.0.0.0002")));
+            Assert.Contains("Clean Version:1.0.0.0001", log);
+        }
+    }
+}
