@@ -22,6 +22,7 @@ namespace Zentelix.EsClient.Start
         private PluginConfigUpdateService _pluginConfigUpdate;
         private EsClientConfigManager _configManager;
         private EsMasterConfigManager _masterConfigManager;
+        private System.Threading.Timer _configSync;
 
         public void Start()
         {
@@ -60,6 +61,8 @@ namespace Zentelix.EsClient.Start
             Run("PluginConfigUpdateService", _pluginConfigUpdate.Start);
             Run("EsClientConfigManager", _configManager.Start);
             Run("EsMasterConfigManager", _masterConfigManager.Start);
+            // The config and the authorised products are fetched from the cloud at start, then hourly.
+            _configSync = new System.Threading.Timer(_ => _configManager.RequestUpdate(), null, TimeSpan.FromSeconds(5), TimeSpan.FromHours(1));
 
             var ports = NetworkUtils.DefaultEsClientPorts;
             Open("EsClientConfig", NetworkUtils.CreateEsClientConfigServiceHost(new EsClientConfigService(), ports));
@@ -76,6 +79,7 @@ namespace Zentelix.EsClient.Start
         public void Stop()
         {
             FileLog.LogOperation(LogFileName, "Stop");
+            _configSync.Dispose();
             foreach (var host in _hosts)
                 Run("Close " + host.BaseAddresses[0], host.Close);
             _hosts.Clear();

@@ -13,7 +13,7 @@ namespace Zentelix.EsClient.Appilication
     /// </summary>
     public static class EsCloudUrlUtils
     {
-        private const string DefaultHost = "http://localhost:18080";
+        private const string DefaultHost = "http://127.0.0.1:18080";
 
         public static string EsCloudApi { get { return Read("EsCloudApi", DefaultHost + "/api"); } }
 
@@ -23,9 +23,9 @@ namespace Zentelix.EsClient.Appilication
 
         public static string EsCloudErpPatchApi { get { return Read("EsCloudErpPatchApi", DefaultHost + "/patch"); } }
 
-        public static string EsUpdate { get { return Read("EsUpdate", DefaultHost + "/update"); } }
+        public static string EsUpdate { get { return Read("EsUpdate", "http://127.0.0.1:18081"); } }
 
-        public static string MqDefaultHost { get { return Read("MqDefaultHost", "localhost"); } }
+        public static string MqDefaultHost { get { return Read("MqDefaultHost", "127.0.0.1"); } }
 
         public static int MqDefaultPort { get { return int.Parse(Read("MqDefaultPort", "5672"), CultureInfo.InvariantCulture); } }
 

@@ -157,6 +157,11 @@ namespace Zentelix.EsClient.Appilication
         }
 
 
+        public static object DoFunctionEsClientDeviceService(string ip, IEnumerable<string> tryPorts, string funcName, object[] parameters)
+        {
+            return DoFunctionBasicHttpServiceInstance<IEsClientDeviceService>(ip, MergePort(tryPorts), EsClientDeviceServiceName, funcName, parameters);
+        }
+
         public static ServiceHost CreateEsClientServiceReportServiceHost(IEsClientServiceReportService serviceInstance, IEnumerable<string> tryPorts)
         {
             return CreateBasicHttpServiceHost(LocalHost, MergePort(tryPorts), EsClientServiceReportServiceName, serviceInstance);

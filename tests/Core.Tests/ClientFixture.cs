@@ -20,6 +20,8 @@ namespace Core.Tests
 
         public string CloudData { get; }
 
+        private static readonly int CloudPort = StubServer.FreePort();
+
         public ClientRoot(bool registered = true)
         {
             foreach (var dir in new[] { "config", "Data", "Logs" })
@@ -28,11 +30,15 @@ namespace Core.Tests
                 if (Directory.Exists(path))
                     Directory.Delete(path, true);
             }
+            // The client sets the process-wide proxy; each test starts without one.
+            System.Net.WebRequest.DefaultWebProxy = null;
             CloudData = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(CloudData);
             Answer("POST", "api/accesstoken", "{\"Code\":\"0\",\"Data\":\"token-1\"}");
             Answer("POST", "api/upload/_default", "true");
-            Cloud = StubServer.Start(CloudData);
+            // One port for the whole run: some of the client's helpers keep the cloud address they
+            // first read.
+            Cloud = StubServer.Start(CloudData, CloudPort);
             File.WriteAllText(PathUtils.EsCloudUrlPath, string.Format(
                 "<appSettings><add key=\"EsCloudApi\" value=\"{0}api\"/><add key=\"EsCloudApi_ZenteLix\" value=\"{0}zentelix\"/>" +
                 "<add key=\"EsCloudMtServiceApi\" value=\"{0}mt\"/><add key=\"EsUpdate\" value=\"{0}update\"/></appSettings>", Cloud.BaseUrl));

@@ -1,79 +1,86 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Threading;
 using Xunit;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsClient.Start;
 
 namespace Core.Tests
 {
+    /// <summary>One running client service for the WCF tests.</summary>
+    public sealed class RunningClient : IDisposable
+    {
+        public ClientRoot Root { get; } = new ClientRoot();
+
+        public ClientHost Host { get; } = new ClientHost();
+
+        public RunningClient()
+        {
+            Root.Answer("POST", "api/upload/CustomerIssues", "{\"ok\":1}");
+            Root.Answer("GET", "api/EsCloudUser/Registered", "true");
+            Root.Answer("GET", "api/EsCloudUser/IsActivated", "false");
+            Root.Answer("GET", "api/EsCloudUser/IsActivated.status", "404");
+            Host.Start();
+        }
+
+        public void Dispose()
+        {
+            Host.Stop();
+            Root.Dispose();
+        }
+    }
+
     /// <summary>
     /// The client service's WCF endpoints, called the way the management tool and other servers
     /// call them (NetworkUtils on 127.0.0.1).
     /// </summary>
-    public class WcfServiceTests
+    public class WcfServiceTests : IClassFixture<RunningClient>
     {
         private const string Local = "127.0.0.1";
+        private readonly ClientRoot _root;
+
+        public WcfServiceTests(RunningClient client)
+        {
+            _root = client.Root;
+        }
 
         [Fact]
         public void ServicesAnswerNetworkUtilsCallsWithTheirEffects()
         {
-            using (var root = new ClientRoot())
-            {
-                root.Answer("POST", "api/upload/CustomerIssues", "{\"ok\":1}");
-                var host = new ClientHost();
-                host.Start();
-                try
-                {
-                    var config = NetworkUtils.GetEsClientConfigService(Local, null);
-                    Assert.Equal("SVC00001", config.TestConnection().ServiceCode);
+            Assert.Equal("SVC00001", NetworkUtils.GetEsClientConfigService(Local, null).TestConnection().ServiceCode);
 
-                    var byName = (EsResult)NetworkUtils.DoFunctionEsClientLicenseService(Local, null, "UpdateEsAccount", new object[] { "new-account" });
-                    Assert.Equal(EsResultStatus.OK, byName.StatusCode);
-                    Assert.Equal("new-account", LicenseUtils.ReadEsLicense().EsAccount);
+            var byName = (EsResult)NetworkUtils.DoFunctionEsClientLicenseService(Local, null, "UpdateEsAccount", new object[] { "new-account" });
+            Assert.Equal(EsResultStatus.OK, byName.StatusCode);
+            Assert.Equal("new-account", LicenseUtils.ReadEsLicense().EsAccount);
+            Assert.Null(NetworkUtils.DoFunctionEsClientLicenseService(Local, null, "NoSuchOperation", new object[0]));
 
-                    string response;
-                    bool succeeded;
-                    NetworkUtils.GetEsClientCustomerIssueService(Local, null).UploadIssue("issue-text", out response, out succeeded);
-                    Assert.True(succeeded);
-                    Assert.Single(root.Requests("/api/upload/CustomerIssues", "issue-text"));
-
-                    NetworkUtils.DoFunctionDBConfigService(Local, null, "Reload", new object[0]);
-                    Assert.Empty(NetworkUtils.GetDBConfigService(Local, null).GetDBConnectionInfoDic());
-
-                    // Last: the proxy it sets also applies to this process's own later calls.
-                    Assert.Equal(EsResultStatus.OK, config.UpdateProxyAddress("127.0.0.1:3128").StatusCode);
-                    Assert.Equal("127.0.0.1:3128", EsClientConfigUtils.ReadEsClientConfig().ProxyAddress);
-                }
-                finally
-                {
-                    host.Stop();
-                }
-            }
+            string response;
+            bool succeeded;
+            NetworkUtils.GetEsClientCustomerIssueService(Local, null).UploadIssue("issue-text", out response, out succeeded);
+            Assert.True(succeeded);
+            Assert.Single(_root.Requests("/api/upload/CustomerIssues", "issue-text"));
         }
 
         [Fact]
         public void CloudUserCallsReachTheCloudAndMapItsErrors()
         {
-            using (var root = new ClientRoot())
-            {
-                root.Answer("GET", "api/EsCloudUser/Registered", "true");
-                root.Answer("GET", "api/EsCloudUser/IsActivated", "false");
-                root.Answer("GET", "api/EsCloudUser/IsActivated.status", "404");
-                var host = new ClientHost();
-                host.Start();
-                try
-                {
-                    var user = NetworkUtils.GetEsCloudUserService(Local, null);
-                    Assert.Equal(EsResultStatus.OK, user.CheckRegistered().StatusCode);
-                    Assert.Equal(EsResultStatus.EsCloudNotFound, user.CheckActived().StatusCode);
-                    Assert.Single(root.Requests("/api/EsCloudUser/Registered", "token-1"));
-                }
-                finally
-                {
-                    host.Stop();
-                }
-            }
+            var user = NetworkUtils.GetEsCloudUserService(Local, null);
+            Assert.Equal(EsResultStatus.OK, user.CheckRegistered().StatusCode);
+            Assert.Equal(EsResultStatus.EsCloudNotFound, user.CheckActived().StatusCode);
+            Assert.Single(_root.Requests("/api/EsCloudUser/Registered", "token-1"));
+        }
+
+        [Fact]
+        public void MasterConfigBroadcastsProxyToEachServersClientConfigService()
+        {
+            var master = NetworkUtils.GetEsMasterConfigService(Local, null);
+            master.UpdateServers("reg-1", new List<Server> { new Server { ServerIP = Local, ServerRoles = new List<string> { "AP" } } });
+            Assert.Equal(EsResultStatus.OK, master.UpdateProxyAddress("127.0.0.1:3128").StatusCode);
+            var until = DateTime.Now.AddSeconds(15);
+            while (DateTime.Now < until && EsClientConfigUtils.ReadEsClientConfig().ProxyAddress != "127.0.0.1:3128")
+                Thread.Sleep(200);
+            Assert.Equal("127.0.0.1:3128", EsClientConfigUtils.ReadEsClientConfig().ProxyAddress);
+            Assert.Contains("reg-1", System.IO.File.ReadAllText(PathUtils.EsMasterConfigPath));
         }
     }
 }

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using Xunit;
+using Zentelix.Common;
+using Zentelix.EsClient.Appilication;
+
+namespace Core.Tests
+{
+    public class CloudSyncTests
+    {
+        private static bool WaitFor(Func<bool> condition, int seconds = 15)
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < until && !condition())
+                Thread.Sleep(200);
+            return condition();
+        }
+
+        [Fact]
+        public void ConfigSyncSavesAgreementAndAuthorisedProductsAndRestartsTheDispatcher()
+        {
+            using (var root = new ClientRoot())
+            {
+                root.Answer("GET", "api/EsClientConfig/_default",
+                    "{\"SettingCenterAddress\":\"10.1.1.1:7512\",\"CustomerAgreementState\":{\"Registered\":true,\"Actived\":true,\"AgreeToTMS\":true}}");
+                root.Answer("GET", "api/mc/auth/product/code/_default", "{\"Code\":\"0\",\"ProductCodes\":[\"E10\",\"HR\"]}");
+                var dispatcher = new PluginDispatchServiceContainer();
+                ResourceServiceProvider.Default.AddService(typeof(IPluginDispatchServiceContainer), dispatcher);
+                var manager = new EsClientConfigManager();
+                manager.Start();
+                try
+                {
+                    manager.RequestUpdate();
+                    Assert.True(WaitFor(() => EsClientConfigUtils.ReadEsClientConfig().AuthProducts.Contains("HR")));
+                    var config = EsClientConfigUtils.ReadEsClientConfig();
+                    Assert.True(config.CustomerAgreementState.AgreeToTMS);
+                    Assert.Equal("10.1.1.1:7512", config.SettingCenterAddress);
+                    Assert.True(WaitFor(() => dispatcher.IsStarted));
+                    Assert.Single(root.Requests("/api/mc/auth/product/code/C001/", "token-1"));
+                }
+                finally
+                {
+                    manager.Stop();
+                    dispatcher.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void RefusedProductListKeepsTheStoredProducts()
+        {
+            using (var root = new ClientRoot())
+            {
+                root.Answer("GET", "api/mc/auth/product/code/_default", "{\"Code\":\"1\",\"ErrMsg\":\"no\"}");
+                var manager = new EsClientConfigManager();
+                manager.Start();
+                try
+                {
+                    manager.RequestUpdate();
+                    Assert.True(WaitFor(() => root.Requests("/api/mc/auth/product/code/").Length >= 1));
+                    Thread.Sleep(500);
+                    Assert.Equal(new[] { "E10" }, EsClientConfigUtils.ReadEsClientConfig().AuthProducts.ToArray());
+                }
+                finally
+                {
+                    manager.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void ProxyCheckAndOperationLogReachTheCloud()
+        {
+            using (var root = new ClientRoot())
+            {
+                root.Answer("GET", "api/info", "ok");
+                root.Answer("POST", "zentelix/escloudlog/operationLogMessage", "true");
+                var viaCloud = new ProxyConfig { ProxyType = "2", ProxyAddress = "127.0.0.1", ProxyPort = root.Cloud.Port.ToString() };
+                Assert.True(ProxySetHelper.CheckProxy(viaCloud));
+
+                RecordLogWriteHelper.AddOperationLog("Saved products", "OK");
+                Assert.True(WaitFor(() => root.Requests("/zentelix/escloudlog/operationLogMessage", "Saved products").Length == 1));
+            }
+        }
+    }
+}
