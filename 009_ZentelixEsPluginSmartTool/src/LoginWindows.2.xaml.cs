@@ -12,11 +12,7 @@ namespace Zentelix.EsPlugin.SmartTool
     /// </summary>
     public partial class LoginWindows : Window
     {
-        internal Image imgLogin;
-        internal TextBox UserId;
-        internal PasswordBox UserPw;
-        internal Button btnExit;
-        internal Button btnLogin;
+        public LoginWindows() => InitializeComponent();
 
         public void InitializeComponent()
         {

@@ -67,7 +67,7 @@ namespace Zentelix.EsPlugin.SmartTool
             {
                 // dbSettings is the one dictionary that every LostKeyboardFocus handler writes
                 // into. It is only persisted when the window closes.
-                dbSettings = dac.Settings;
+                dbSettings = dac.Settings = dac.LoadSetting();
 
                 // Each indexer below throws KeyNotFoundException if the key is absent. That
                 // exception is rethrown to the constructor, which logs it, so LoadXmlSetting is
@@ -301,7 +301,7 @@ namespace Zentelix.EsPlugin.SmartTool
                     DeviceInfo device = new DeviceInfo();
                     device.DeviceId = DeviceInfo.ID.ToString("N");
                     device.Ip = DeviceInfo.Ip;
-                    if (DeviceInfo.No == (int)DeviceInfoClass.Item.File)
+                    if (DeviceInfo.No == (int)DeviceInfoClass.Item.Outlook)
                         device.Ip = ip;
                     device.Port = DeviceInfo.Port;
                     device.ItemName = DeviceInfo.Item;
@@ -1706,7 +1706,7 @@ namespace Zentelix.EsPlugin.SmartTool
                 // The combo's items are the enum values, so the Text is an enum name and
                 // Enum.Parse succeeds. Typed free text would throw here.
                 var item = (DeviceInfoClass.Item)Enum.Parse(typeof(DeviceInfoClass.Item), CbDeviceItem.Text);
-                if (item == DeviceInfoClass.Item.File)
+                if (item == DeviceInfoClass.Item.Outlook)
                 {
                     BtnSetPstPath.Visibility = Visibility.Visible;
                     // File devices are local, so the address is fixed to loopback and locked. The
@@ -1742,14 +1742,14 @@ namespace Zentelix.EsPlugin.SmartTool
                     // does not take precedence over the IP on save.
                     TxtHost.Text = "";
 
-                    if (item == DeviceInfoClass.Item.MS_SQL)
+                    if (item == DeviceInfoClass.Item.MsSQL)
                     {
                         // The MS SQL defaults are port 1433 with account "sa".
                         TxtPort.Text = "1433";
                         TxtAcc.Text = "sa";
                         
                     }
-                    else if (item == DeviceInfoClass.Item.BLUE_SCREEN)
+                    else if (item == DeviceInfoClass.Item.Veeam)
                     {
                         // BLUE_SCREEN is addressed by host name, so the IP box is swapped for the
                         // host text box on port 9399.
@@ -1940,12 +1940,12 @@ namespace Zentelix.EsPlugin.SmartTool
                 // updates that row.
                 CbDeviceType.SelectedIndex = 1;
                 LblDeviceID.Content = row.ID.ToString();
-                if (row.No == (int)DeviceInfoClass.Item.File)
+                if (row.No == (int)DeviceInfoClass.Item.Outlook)
                 {
                     BtnSetPstPath.Visibility = Visibility.Visible;
                     TxtIp.IsEnabled = false;
                 }
-                else if (row.No == (int)DeviceInfoClass.Item.BLUE_SCREEN)
+                else if (row.No == (int)DeviceInfoClass.Item.Veeam)
                 {
                     TxtIp.Visibility = Visibility.Hidden;
                     TxtHost.Visibility = Visibility.Visible;

@@ -25,7 +25,7 @@ namespace SmartLibrary.Tests
             da.SaveInfo(new DeviceInfoClass.Row { Ip = "0.0.0.0", No = (int)DeviceInfoClass.Item.Ups }); // no address: not stored
             MemoryCache<List<DeviceInfoClass.Row>>.Remove("deviceRecords");
 
-            var ups = da.LoadDevices(DeviceInfoClass.Item.UPS);
+            var ups = da.LoadDevices(DeviceInfoClass.Item.Ups);
             Assert.Equal(2, ups.Count);
             Assert.Equal("renamed", ups.Single(x => x.ID == first.ID).Name);
             Assert.Equal(1, ups.Single(x => x.ID == second.ID).MIB);

@@ -417,46 +417,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ClassLibrary
             AntivirusScanningStateWarning = 27,
 
             [Display(Name = "防毒更新狀態")]
-            AntivirusOutofDateWarning = 28,
-
-            // Names used by SmartMonitor's warning plugins for the members above
-            CPU使用率 = CpuUsageWarning,
-            Cpu使用率超過 = CpuUsageWarning,
-            NASCPU = CpuUsageWarning,
-            ExceedMemory = RamUsageWarning,
-            RamUsage = RamUsageWarning,
-            記憶體使用超過 = RamUsageWarning,
-            HardDiskUsage = HddUsageWarning,
-            硬碟使用率超過 = HddUsageWarning,
-            硬碟使用量__RAID = HddUsageWarning,
-            FlowRate = FlowUsageWarning,
-            網路流量過高 = FlowUsageWarning,
-            FlowSent = FlowSentWarning,
-            網路上傳速度過高 = FlowSentWarning,
-            FlowReceived = FlowReceivedWarning,
-            網路下載速度過高 = FlowReceivedWarning,
-            NASNetworkDownload = FlowReceivedWarning,
-            鏈路流量__WINDOWS = FlowReceivedWarning,
-            硬碟狀態 = HealthStatusWarning,
-            硬碟狀態異常 = HealthStatusWarning,
-            OperStatus = HealthStatusWarning,
-            HardDiskSmart = SmartWarning,
-            硬碟發生錯誤__WINDOWS = RemovedWarning,
-            信箱使用率 = FileSizeWarning,
-            備份狀態異常 = BackupFailureWarning,
-            預估剩餘使用_分鐘__UPS = CapacityWarning,
-            輸出容量__UPS = OutputLoadWarning,
-            溫度__UPS = TemperatureWarning,
-            HealthAMS = HealthAMSWarning,
-            iLOHealthBiosHardware = HealthBiosHardwareWarning,
-            iLOHealthMemory = HealthMemoryWarning,
-            iLOHealthFans = HealthFansWarning,
-            iLOHealthNetwork = HealthNetworkWarning,
-            iLOHealthPower = HealthPowerWarning,
-            iLOHealthProcessors = HealthProcessorsWarning,
-            iLOHealthBattery = HealthBatteryWarning,
-            iLOHealthStorage = HealthStorageWarning,
-            iLOHealthTemperatures = HealthTemperaturesWarning
+            AntivirusOutofDateWarning = 28
         }//eoe
 
         /// <summary>

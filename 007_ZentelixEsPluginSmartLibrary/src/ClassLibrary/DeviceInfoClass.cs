@@ -209,21 +209,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ClassLibrary
             /// 全部設備 (LoadDevices returns every device)
             /// </summary>
             ALL = 99,
-            SSLVPN = 30,
-
-            // Names used by SmartMonitor and SmartTool for the members above
-            NAS = Nas,
-            neededgeinformation = Nas,
-            UPS = Ups,
-            RAID = Raid,
-            WINDOWS主機 = Windows,
-            MAIL主機 = Outlook,
-            EmailServer = Outlook,
-            File = Outlook,
-            MS_SQL = MsSQL,
-            VeeamBackup = Veeam,
-            BLUE_SCREEN = Veeam,
-            Host = ALL
+            SSLVPN = 30
         }//eoe
     }//eoc
 }//eon

@@ -36,7 +36,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.InfoPlugin.EventLog
                     sw.Start();
 
                     CacheHelper cache = new CacheHelper();
-                    string cloudServerRoles = cache.LoadCloudServerRoles();
+                    var cloudServerRoles = cache.LoadCloudServerRoles();
                     // The interval stored under this plugin key is passed to collection together
                     // with the roles.
                     int cloudPluginInterval = cache.LoadCloudPluginInterval("EventLogWindowsInfoCollecting");

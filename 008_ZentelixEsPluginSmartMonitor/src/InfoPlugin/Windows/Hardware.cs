@@ -34,7 +34,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.InfoPlugin.Windows
 
                     CacheHelper cache = new CacheHelper();
                     // Server roles are read from the cache and passed to collection.
-                    string cloudServerRoles = cache.LoadCloudServerRoles();
+                    var cloudServerRoles = cache.LoadCloudServerRoles();
                     response = new HardwareInfoControl().GetInfo(cloudServerRoles);
                     // When collection leaves the placement empty, the cached placement is used
                     // instead.

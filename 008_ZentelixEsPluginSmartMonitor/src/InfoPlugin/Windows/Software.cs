@@ -34,7 +34,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.InfoPlugin.Windows
                     sw.Start();
 
                     CacheHelper cache = new CacheHelper();
-                    string cloudServerRoles = cache.LoadCloudServerRoles();
+                    var cloudServerRoles = cache.LoadCloudServerRoles();
                     response = new SoftwareInfoControl().GetInfo(cloudServerRoles);
                     // ComputerInfo is dereferenced here; if it is null, the exception goes to the
                     // inner catch and response is still returned.

@@ -34,7 +34,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.InfoPlugin.Windows
                     sw.Start();
 
                     CacheHelper cache = new CacheHelper();
-                    string cloudServerRoles = cache.LoadCloudServerRoles();
+                    var cloudServerRoles = cache.LoadCloudServerRoles();
                     // Collection receives the cached server roles.
                     response = new WorkingInfoControl().GetInfo(cloudServerRoles);
 

@@ -1,10 +1,10 @@
 using System;
 using System.Diagnostics;
 using Zentelix.EsClient.Appilication;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.NetServiceClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Remote.TerminalInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.NetServiceClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Remote.TerminalInfoClass;
 using NLog;
 using DeviceInfoClass = Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 
@@ -82,7 +82,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.RemotePlugin.Terminal
                         device.Placement = snmpConfig.PlacePoint;
                         // For email servers, Placement holds the mail file name instead of the
                         // place point.
-                        if (snmpConfig.SnmpType == (int) DeviceInfoClass.Item.EmailServer)
+                        if (snmpConfig.SnmpType == (int) DeviceInfoClass.Item.Outlook)
                             device.Placement = snmpConfig.MailFileName;
                         // Only Linux and SSLVPN devices have their MIB probed over the network.
                         // Every other type is given UPS_RFC1628.

@@ -6,9 +6,9 @@ using System.Threading;
 using Zentelix.Common;
 using NLog;
 using Zentelix.EsClient.Appilication;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.NetServiceClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Remote.TerminalInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.NetServiceClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Remote.TerminalInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.HelperLibrary;
 using DeviceInfoClass = Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
@@ -107,7 +107,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.RemotePlugin.Terminal
                         device.No = snmpConfig.SnmpType;
                         device.Model = snmpConfig.Remark;
                         device.Placement = snmpConfig.PlacePoint;
-                        if (snmpConfig.SnmpType == (int) DeviceInfoClass.Item.EmailServer)
+                        if (snmpConfig.SnmpType == (int) DeviceInfoClass.Item.Outlook)
                             device.Placement = snmpConfig.MailFileName;
                         //更新時間
                         device.ModifyDateTime = snmpConfig.Timestamp;
@@ -158,7 +158,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.RemotePlugin.Terminal
                         {
                             //取出裝置資料
                             var dataList = snmpConfigList.Where(x => x.Timestamp >= localTimestamp).ToList();
-                            savedRecords = dbAction.LoadDevices(Item.Host).Where(x => x.ModifyDateTime <= cloudTimestamp).ToList();
+                            savedRecords = dbAction.LoadDevices(Item.ALL).Where(x => x.ModifyDateTime <= cloudTimestamp).ToList();
                             foreach (var dto in dataList)
                             {
                                 try
@@ -213,7 +213,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.RemotePlugin.Terminal
                         }
 
                         //PushToMQTT
-                        savedRecords = dbAction.LoadDevices(Item.Host);
+                        savedRecords = dbAction.LoadDevices(Item.ALL);
                         if (savedRecords.Count >= 1)
                         {
                             var mqtt = new MqttHelper
@@ -260,7 +260,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.RemotePlugin.Terminal
                     //取出裝置資料
                     var snmpConfig = SerializationUtils.JsonDeserialize<SnmpConfig>(message.body.content);
                     //載入快取裝置
-                    var savedRecords = dbAction.LoadDevices(Item.Host);
+                    var savedRecords = dbAction.LoadDevices(Item.ALL);
                     //比較差異裝置
                     var device = CompareDevice(savedRecords, snmpConfig, false);
                     var mib = MIB.UPS_RFC1628;
@@ -285,7 +285,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.RemotePlugin.Terminal
                             //清空裝置快取
                             savedRecords = MemoryCache<List<Row>>.Remove("deviceRecords");
                             //更新成功推播訊息
-                            savedRecords = dbAction.LoadDevices(Item.Host);
+                            savedRecords = dbAction.LoadDevices(Item.ALL);
                             //PushToMQTT
                             if (!string.IsNullOrWhiteSpace(device.Name))
                             {

@@ -5,7 +5,7 @@ using System.Threading;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Backup
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Backup
                     sw.Start();
                     // Uses the same alarm type as VeeamFailure; the device item and config keys
                     // are what tell the two checks apart.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.MsSQL, AlarmInfoClass.Item.備份狀態異常, new CacheHelper().LoadCloudPluginConfig("BackupMsSqlFailureWarning", "MsSQLBackup"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.MsSQL, AlarmInfoClass.Item.BackupFailureWarning, new CacheHelper().LoadCloudPluginConfig("BackupMsSqlFailureWarning", "MsSQLBackup"));
                     if (warnings.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

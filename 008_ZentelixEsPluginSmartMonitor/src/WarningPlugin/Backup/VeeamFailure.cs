@@ -5,7 +5,7 @@ using System.Threading;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Backup
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Backup
                     sw.Start();
                     // Shares its alarm type with MsSqlFailure; only the device item and config
                     // keys differ.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.VeeamBackup, AlarmInfoClass.Item.備份狀態異常, new CacheHelper().LoadCloudPluginConfig("BackupVeeamFailureWarning", "VeeamBackup"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Veeam, AlarmInfoClass.Item.BackupFailureWarning, new CacheHelper().LoadCloudPluginConfig("BackupVeeamFailureWarning", "VeeamBackup"));
                     if (warnings.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

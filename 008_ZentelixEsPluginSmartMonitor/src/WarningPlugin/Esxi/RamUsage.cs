@@ -47,7 +47,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Esxi
                     // 取得告警確認
                     record = new CommonActionControl().AlarmConfirm(
                         DeviceInfoClass.Item.Esxi,
-                        AlarmInfoClass.Item.RamUsage,
+                        AlarmInfoClass.Item.RamUsageWarning,
                         new CacheHelper().LoadCloudPluginConfig("EsxiRamUsageWarning", "EsxiRam"));
                     //PushToMQTT
                     if (record.Count >= 1)

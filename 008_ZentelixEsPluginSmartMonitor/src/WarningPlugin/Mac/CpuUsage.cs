@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Mac
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Mac
                     sw.Start();
                     // If AlarmConfirm or the config load throws, warnings stays empty and the
                     // result is false with null.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Mac, AlarmInfoClass.Item.Cpu使用率超過, new CacheHelper().LoadCloudPluginConfig("MacCpuUsageWarning", "MacCpu"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Mac, AlarmInfoClass.Item.CpuUsageWarning, new CacheHelper().LoadCloudPluginConfig("MacCpuUsageWarning", "MacCpu"));
                     if (warnings.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Mac
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Mac
                     sw.Start();
                     // If this throws, warnings keeps its empty start value and the method ends
                     // with false and null.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Mac, AlarmInfoClass.Item.網路上傳速度過高, new CacheHelper().LoadCloudPluginConfig("MacFlowSentWarning", "MacUpload"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Mac, AlarmInfoClass.Item.FlowSentWarning, new CacheHelper().LoadCloudPluginConfig("MacFlowSentWarning", "MacUpload"));
                     if (warnings.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using NLog;
 using Newtonsoft.Json;
@@ -33,7 +33,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
 
                     // If this throws, infosc stays the empty list above and the run ends with
                     // (false, null), not "Error.".
-                    infosc = new CommonActionControl().AlarmConfirm(Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass.Item.neededgeinformation, Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Item.NASCPU, new CacheHelper().LoadCloudPluginConfig("NasCpuUsageWarning", "NasCpu"));//警報塞入暫存
+                    infosc = new CommonActionControl().AlarmConfirm(Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass.Item.Nas, Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Item.CpuUsageWarning, new CacheHelper().LoadCloudPluginConfig("NasCpuUsageWarning", "NasCpu"));//警報塞入暫存
 
                     if (infosc.Count >= 1)
                     {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using NLog;
 using Newtonsoft.Json;
@@ -34,7 +34,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
 
                     // A throw here leaves infosc empty, so nothing is published or stored and the
                     // run returns (false, null).
-                    infosc = new CommonActionControl().AlarmConfirm(Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass.Item.neededgeinformation, Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Item.NASNetworkDownload, new CacheHelper().LoadCloudPluginConfig("NasFlowReceivedWarning", "NasDownload"));//警報塞入暫存
+                    infosc = new CommonActionControl().AlarmConfirm(Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass.Item.Nas, Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Item.FlowReceivedWarning, new CacheHelper().LoadCloudPluginConfig("NasFlowReceivedWarning", "NasDownload"));//警報塞入暫存
 
                     if (infosc.Count >= 1)
                     {

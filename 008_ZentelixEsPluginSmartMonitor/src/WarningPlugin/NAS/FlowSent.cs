@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
                     sw.Start();
                     // AlarmConfirm returns the alarms for this device and alarm type; if it
                     // throws, warnings stays the empty list made above.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.NAS, AlarmInfoClass.Item.網路上傳速度過高, new CacheHelper().LoadCloudPluginConfig("NasFlowSentWarning", "NasUpload"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Nas, AlarmInfoClass.Item.FlowSentWarning, new CacheHelper().LoadCloudPluginConfig("NasFlowSentWarning", "NasUpload"));
                     if (warnings.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

@@ -5,7 +5,7 @@ using System.Threading;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
                     sw.Start();
                     // If AlarmConfirm throws, warnings keeps the empty list from above and the
                     // plugin returns false with null.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.NAS, AlarmInfoClass.Item.網路流量過高, new CacheHelper().LoadCloudPluginConfig("NasFlowUsageWarning", "NasFlow"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Nas, AlarmInfoClass.Item.FlowUsageWarning, new CacheHelper().LoadCloudPluginConfig("NasFlowUsageWarning", "NasFlow"));
 
                     if (warnings.Count >= 1)
                     {

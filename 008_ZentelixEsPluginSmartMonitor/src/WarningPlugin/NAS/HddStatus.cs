@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
                     sw.Start();
                     // Any exception here skips the push and timing log; warnings then stays the
                     // empty list set above.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.NAS, AlarmInfoClass.Item.硬碟狀態異常, new CacheHelper().LoadCloudPluginConfig("NasHddStatusWarning", "NasHddStatus"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Nas, AlarmInfoClass.Item.HealthStatusWarning, new CacheHelper().LoadCloudPluginConfig("NasHddStatusWarning", "NasHddStatus"));
                     if (warnings.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
                     sw.Start();
                     // If loading the config or AlarmConfirm fails, warnings keeps its empty value
                     // and nothing is pushed or saved.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.NAS, AlarmInfoClass.Item.硬碟使用率超過, new CacheHelper().LoadCloudPluginConfig("NasHddUsageWarning", "NasHdd"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Nas, AlarmInfoClass.Item.HddUsageWarning, new CacheHelper().LoadCloudPluginConfig("NasHddUsageWarning", "NasHdd"));
                     if (warnings.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

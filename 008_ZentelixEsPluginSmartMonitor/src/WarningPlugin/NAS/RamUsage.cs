@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using NLog;
 using Newtonsoft.Json;
 namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
@@ -32,7 +32,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.NAS
                     sw.Start();
                     // On failure here warnings stays empty, which leads to the false and null
                     // result below.
-                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.NAS, AlarmInfoClass.Item.記憶體使用超過, new CacheHelper().LoadCloudPluginConfig("NasRamUsageWarning", "NasRam"));
+                    warnings = new CommonActionControl().AlarmConfirm(DeviceInfoClass.Item.Nas, AlarmInfoClass.Item.RamUsageWarning, new CacheHelper().LoadCloudPluginConfig("NasRamUsageWarning", "NasRam"));
                     if (warnings.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

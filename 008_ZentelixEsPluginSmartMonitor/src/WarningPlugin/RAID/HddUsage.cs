@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Newtonsoft.Json;
 using System;
@@ -38,7 +38,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.RAID
                     CommonActionControl cac = new CommonActionControl();
                     // The plugin key "RaidHddUsageWarning" and setting key "RaidSize" must match
                     // the cloud entry.
-                    items = cac.AlarmConfirm(DeviceInfoClass.Item.RAID, AlarmInfoClass.Item.硬碟使用量__RAID, new CacheHelper().LoadCloudPluginConfig("RaidHddUsageWarning", "RaidSize"));
+                    items = cac.AlarmConfirm(DeviceInfoClass.Item.Raid, AlarmInfoClass.Item.HddUsageWarning, new CacheHelper().LoadCloudPluginConfig("RaidHddUsageWarning", "RaidSize"));
 
                     if (items.Count >= 1) //有待傳送的告警才處理
                     {

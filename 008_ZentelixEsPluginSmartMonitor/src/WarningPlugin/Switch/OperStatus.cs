@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using NLog;
 using System;
@@ -45,7 +45,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Switch
                     // The two keys pick this plugin's cached cloud setting; AlarmConfirm applies
                     // it to decide which records count as alarms.
                     Cloud.Setting setting = cacheHelper.LoadCloudPluginConfig("SwitchOperStatusWarning", "SwitchStatus");
-                    infos = coreFun.AlarmConfirm(DeviceType.Switch, AlarmSubject.OperStatus, setting);
+                    infos = coreFun.AlarmConfirm(DeviceType.Switch, AlarmSubject.HealthStatusWarning, setting);
                     if (infos.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Newtonsoft.Json;
 using System;
@@ -38,7 +38,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.UPS
                     CommonActionControl cac = new CommonActionControl();
                     // Both configuration keys must match the cloud settings entry, or the
                     // thresholds will not be found.
-                    items = cac.AlarmConfirm(DeviceInfoClass.Item.UPS, AlarmInfoClass.Item.預估剩餘使用_分鐘__UPS, new CacheHelper().LoadCloudPluginConfig("UpsCapacityWarning", "UpsCapacity"));
+                    items = cac.AlarmConfirm(DeviceInfoClass.Item.Ups, AlarmInfoClass.Item.CapacityWarning, new CacheHelper().LoadCloudPluginConfig("UpsCapacityWarning", "UpsCapacity"));
 
                     if (items.Count >= 1) //有待傳送的告警才處理
                     {

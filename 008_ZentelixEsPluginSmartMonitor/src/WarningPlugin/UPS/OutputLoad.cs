@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Newtonsoft.Json;
 using System;
@@ -38,7 +38,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.UPS
                     CommonActionControl cac = new CommonActionControl();
                     // The plugin key and setting key must match the cloud entry for this check to
                     // load its thresholds.
-                    items = cac.AlarmConfirm(DeviceInfoClass.Item.UPS, AlarmInfoClass.Item.輸出容量__UPS, new CacheHelper().LoadCloudPluginConfig("UpsOutputLoadWarning", "UpsOutput"));
+                    items = cac.AlarmConfirm(DeviceInfoClass.Item.Ups, AlarmInfoClass.Item.OutputLoadWarning, new CacheHelper().LoadCloudPluginConfig("UpsOutputLoadWarning", "UpsOutput"));
 
                     if (items.Count >= 1) //有待傳送的告警才處理
                     {

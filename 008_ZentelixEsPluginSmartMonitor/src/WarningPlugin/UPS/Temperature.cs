@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Newtonsoft.Json;
 using System;
@@ -38,7 +38,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.UPS
                     CommonActionControl cac = new CommonActionControl();
                     // The keys select the cloud threshold entry, and a mismatch means the
                     // thresholds for this check are not found.
-                    items = cac.AlarmConfirm(DeviceInfoClass.Item.UPS, AlarmInfoClass.Item.溫度__UPS, new CacheHelper().LoadCloudPluginConfig("UpsTemperatureWarning", "UpsTemperature"));
+                    items = cac.AlarmConfirm(DeviceInfoClass.Item.Ups, AlarmInfoClass.Item.TemperatureWarning, new CacheHelper().LoadCloudPluginConfig("UpsTemperatureWarning", "UpsTemperature"));
 
                     if (items.Count >= 1) //有待傳送的告警才處理
                     {

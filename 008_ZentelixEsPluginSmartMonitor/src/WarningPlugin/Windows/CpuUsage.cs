@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Newtonsoft.Json;
 using System;
@@ -39,7 +39,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Windows
                     // The setting is held in a variable because its ServerRoles are read again
                     // below.
                     AlarmInfoClass.Cloud.Setting setting = new CacheHelper().LoadCloudPluginConfig("WindowsCpuUsageWarning", "WindowsCpu");
-                    items = cac.AlarmConfirm(DeviceInfoClass.Item.WINDOWS主機, AlarmInfoClass.Item.CPU使用率, setting);
+                    items = cac.AlarmConfirm(DeviceInfoClass.Item.Windows, AlarmInfoClass.Item.CpuUsageWarning, setting);
 
                     if (items.Count >= 1) //有待傳送的告警才處理
                     {

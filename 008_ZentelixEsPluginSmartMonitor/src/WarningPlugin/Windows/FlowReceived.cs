@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Newtonsoft.Json;
 using System;
@@ -36,7 +36,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Windows
                     //設備判斷，依設備發送告警
                     CommonActionControl cac = new CommonActionControl();
                     // Both keys must match the cloud entry for the thresholds to load.
-                    items = cac.AlarmConfirm(DeviceInfoClass.Item.WINDOWS主機, AlarmInfoClass.Item.鏈路流量__WINDOWS, new CacheHelper().LoadCloudPluginConfig("WindowsFlowReceivedWarning", "WindowsDownload"));
+                    items = cac.AlarmConfirm(DeviceInfoClass.Item.Windows, AlarmInfoClass.Item.FlowReceivedWarning, new CacheHelper().LoadCloudPluginConfig("WindowsFlowReceivedWarning", "WindowsDownload"));
 
                     if (items.Count >= 1) //有待傳送的告警才處理
                     {

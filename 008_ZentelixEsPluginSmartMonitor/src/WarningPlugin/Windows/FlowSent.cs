@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using NLog;
 using System;
@@ -45,7 +45,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Windows
                     // The two keys pick this plugin's cached cloud setting; AlarmConfirm applies
                     // it to decide which records count as alarms.
                     Cloud.Setting setting = cacheHelper.LoadCloudPluginConfig("WindowsFlowSentWarning", "WindowsUpload");
-                    infos = coreFun.AlarmConfirm(DeviceType.Windows, AlarmSubject.FlowSent, setting);
+                    infos = coreFun.AlarmConfirm(DeviceType.Windows, AlarmSubject.FlowSentWarning, setting);
                     if (infos.Count >= 1)
                     {
                         MqttHelper mqttHelper = new MqttHelper();

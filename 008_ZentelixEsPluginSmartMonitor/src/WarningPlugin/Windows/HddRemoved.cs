@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Newtonsoft.Json;
 using System;
@@ -38,7 +38,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Windows
                     CommonActionControl cac = new CommonActionControl();
                     // The plugin key "WindowsHddRemovedWarning" and setting key
                     // "WindowsHddRemoved" must match the cloud entry.
-                    items = cac.AlarmConfirm(DeviceInfoClass.Item.WINDOWS主機, AlarmInfoClass.Item.硬碟發生錯誤__WINDOWS, new CacheHelper().LoadCloudPluginConfig("WindowsHddRemovedWarning", "WindowsHddRemoved"));
+                    items = cac.AlarmConfirm(DeviceInfoClass.Item.Windows, AlarmInfoClass.Item.RemovedWarning, new CacheHelper().LoadCloudPluginConfig("WindowsHddRemovedWarning", "WindowsHddRemoved"));
 
                     if (items.Count >= 1) //有待傳送的告警才處理
                     {

@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using Newtonsoft.Json;
 using System;
@@ -37,7 +37,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Windows
                     CommonActionControl cac = new CommonActionControl();
                     // The plugin key "WindowsOutlookSizeWarning" and setting key "OutlookSize"
                     // must match the cloud entry.
-                    items = cac.AlarmConfirm(DeviceInfoClass.Item.MAIL主機, AlarmInfoClass.Item.信箱使用率, new CacheHelper().LoadCloudPluginConfig("WindowsOutlookSizeWarning", "OutlookSize"));
+                    items = cac.AlarmConfirm(DeviceInfoClass.Item.Outlook, AlarmInfoClass.Item.FileSizeWarning, new CacheHelper().LoadCloudPluginConfig("WindowsOutlookSizeWarning", "OutlookSize"));
 
                     if (items.Count >= 1) //有待傳送的告警才處理
                     {

@@ -1,7 +1,7 @@
 using Zentelix.EsClient.Appilication;
 using Zentelix.EsPlugin.SmartLibrary.ClassLibrary;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using NLog;
 using System;
@@ -41,7 +41,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.Windows
                     CacheHelper cacheHelper = new CacheHelper();
                     Cloud.Setting setting = cacheHelper.LoadCloudPluginConfig("WindowsRamUsageWarning", "WindowsRam");
                     CommonActionControl coreFun = new CommonActionControl();
-                    infos = coreFun.AlarmConfirm(DeviceType.Windows, AlarmSubject.ExceedMemory, setting);
+                    infos = coreFun.AlarmConfirm(DeviceType.Windows, AlarmSubject.RamUsageWarning, setting);
                     if (infos.Count >= 1)
                     {
                         // The level must be set before the push starts, so the published, stored

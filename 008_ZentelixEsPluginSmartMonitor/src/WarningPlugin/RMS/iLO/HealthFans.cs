@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using NLog;
 using Newtonsoft.Json;
@@ -34,7 +34,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.RMS.iLO
 
                     // An empty result is the normal no-alarm case and ends the run with (false,
                     // null); on a throw infosc keeps its empty list.
-                    infosc = new CommonActionControl().AlarmConfirm(Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass.Item.iLO, Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Item.iLOHealthFans, new CacheHelper().LoadCloudPluginConfig("iLOHealthFansWarning", "iLOHealthFans"));//警報塞入暫存
+                    infosc = new CommonActionControl().AlarmConfirm(Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass.Item.iLO, Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Item.HealthFansWarning, new CacheHelper().LoadCloudPluginConfig("iLOHealthFansWarning", "iLOHealthFans"));//警報塞入暫存
 
                     if (infosc.Count >= 1)
                     {

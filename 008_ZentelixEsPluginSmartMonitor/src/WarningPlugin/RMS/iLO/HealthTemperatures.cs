@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Zentelix.EsClient.Appilication;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
-using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass;
+using static Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass;
 using Zentelix.EsPlugin.SmartLibrary.ControlLibrary;
 using NLog;
 using Newtonsoft.Json;
@@ -35,7 +35,7 @@ namespace Zentelix.EsPlugin.SmartMonitor.WarningPlugin.RMS.iLO
 
                     // On a throw infosc keeps the empty list above, so nothing is published or
                     // stored and the run returns (false, null).
-                    infosc = new CommonActionControl().AlarmConfirm(Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass.Item.iLO, Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Item.iLOHealthTemperatures, new CacheHelper().LoadCloudPluginConfig("iLOHealthTemperaturesWarning", "iLOHealthTemperatures"));//警報塞入暫存
+                    infosc = new CommonActionControl().AlarmConfirm(Zentelix.EsPlugin.SmartLibrary.ClassLibrary.DeviceInfoClass.Item.iLO, Zentelix.EsPlugin.SmartLibrary.ClassLibrary.AlarmInfoClass.Item.HealthTemperaturesWarning, new CacheHelper().LoadCloudPluginConfig("iLOHealthTemperaturesWarning", "iLOHealthTemperatures"));//警報塞入暫存
 
                     if (infosc.Count >= 1)
                     {
