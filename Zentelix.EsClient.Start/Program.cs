@@ -12,7 +12,10 @@ namespace Zentelix.EsClient.Start
         /// </summary>
         private static void Main(string[] args)
         {
-            if (!Environment.UserInteractive || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SERVICE_NAME")))
+            // Mono reports every process as not interactive; there the service-manager stand-in
+            // marks the processes it starts with SERVICE_NAME.
+            bool onMono = Type.GetType("Mono.Runtime") != null;
+            if ((!onMono && !Environment.UserInteractive) || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SERVICE_NAME")))
             {
                 ServiceBase.Run(new EsClientService());
                 return;

@@ -43,7 +43,9 @@ namespace Core.Tests
                 }
                 finally
                 {
+                    // Stop wakes the worker, which runs one more pass before it ends.
                     manager.Stop();
+                    Thread.Sleep(1500);
                     dispatcher.Stop();
                 }
             }
@@ -67,6 +69,7 @@ namespace Core.Tests
                 finally
                 {
                     manager.Stop();
+                    Thread.Sleep(1500);
                 }
             }
         }
@@ -83,6 +86,27 @@ namespace Core.Tests
 
                 RecordLogWriteHelper.AddOperationLog("Saved products", "OK");
                 Assert.True(WaitFor(() => root.Requests("/zentelix/escloudlog/operationLogMessage", "Saved products").Length == 1));
+            }
+        }
+
+        [Fact]
+        public void PluginConfigUpdateSavesValidDefinitionsAndKeepsWrongOnesAside()
+        {
+            using (var root = new ClientRoot())
+            {
+                var valid = SerializationUtils.XmlSerialize(new PluginDefinition());
+                root.Answer("GET", "api/pluginconfig/_default", SerializationUtils.JsonSerialization(
+                    new PluginConfigUpdateResponse { Code = "0", DefaultPluginDefinition = valid, CustomizePluginDefinition = "<broken" }));
+                var service = new PluginConfigUpdateService();
+                int updated = 0;
+                service.PluginConfigUpdated += (s, e) => updated++;
+
+                Assert.True(service.Update());
+                Assert.False(service.Update());
+
+                Assert.Equal(1, updated);
+                Assert.Equal(valid, System.IO.File.ReadAllText(PathUtils.PluginDefinitionPath));
+                Assert.True(System.IO.File.Exists(PathUtils.CustomizePluginDefinitionPath + ".wrong"));
             }
         }
     }
