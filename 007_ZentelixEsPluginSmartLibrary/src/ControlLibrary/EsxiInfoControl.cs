@@ -13,15 +13,23 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
     {
         public List<EsxiInfoClass> GetInfo()
         {
-            List<EsxiInfoClass> infos = new List<EsxiInfoClass>();
-            DbActionControl da = new DbActionControl();
-            int deviceNo = (int)DeviceInfoClass.Item.Esxi;
+            return Collect<EsxiInfoClass>(DeviceInfoClass.Item.Esxi, (da, info) => da.InsertData(info));
+        }
 
-            Parallel.ForEach(da.LoadDevices(DeviceInfoClass.Item.Esxi), (device) =>
+        /// <summary>
+        /// Collects every device of the kind the same way; insert saves a reading in its kind's table.
+        /// </summary>
+        internal static List<T> Collect<T>(DeviceInfoClass.Item item, Action<DbActionControl, T> insert) where T : EsxiInfoClass, new()
+        {
+            List<T> infos = new List<T>();
+            DbActionControl da = new DbActionControl();
+            int deviceNo = (int)item;
+
+            Parallel.ForEach(da.LoadDevices(item), (device) =>
             {
                 try
                 {
-                    EsxiInfoClass info = new EsxiInfoClass();
+                    T info = new T();
                     info.DeviceID = device.ID;
                     info.SnmpServiceIP = device.Ip;
                     info.SnmpServicePort = device.Port;
@@ -49,7 +57,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                         info.FlowUsage = flowInfo.FlowUsage;
 
                         info.RecordDateTime = DateTime.Now;
-                        da.InsertData(info);
+                        insert(da, info);
                         lock (infos)
                         {
                             infos.Add(info);
