@@ -51,7 +51,7 @@ namespace Common.Tests
         public void DoesNotFire_WhileSamplesStayInside()
         {
             var plugin = new ProcessorTimeWarningPlugin();
-            var option = Option(Condition("Warning", "Lt", -1));
+            var option = Option(Condition("Warning", "Gt", 1000));
 
             for (int run = 0; run < 3; run++)
             {

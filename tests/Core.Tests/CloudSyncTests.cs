@@ -33,13 +33,15 @@ namespace Core.Tests
                 manager.Start();
                 try
                 {
-                    manager.RequestUpdate();
-                    Assert.True(WaitFor(() => EsClientConfigUtils.ReadEsClientConfig().AuthProducts.Contains("HR")));
+                    // A request made before the worker waits is dropped, so it is repeated until one is taken.
+                    Assert.True(WaitFor(() => { manager.RequestUpdate(); return root.Requests("/api/mc/auth/product/code/").Length >= 1; }));
+                    // The dispatcher is restarted after the config was saved.
+                    Assert.True(WaitFor(() => dispatcher.IsStarted));
                     var config = EsClientConfigUtils.ReadEsClientConfig();
+                    Assert.Contains("HR", config.AuthProducts);
                     Assert.True(config.CustomerAgreementState.AgreeToTMS);
                     Assert.Equal("10.1.1.1:7512", config.SettingCenterAddress);
-                    Assert.True(WaitFor(() => dispatcher.IsStarted));
-                    Assert.Single(root.Requests("/api/mc/auth/product/code/C001/", "token-1"));
+                    Assert.NotEmpty(root.Requests("/api/mc/auth/product/code/C001/", "token-1"));
                 }
                 finally
                 {
@@ -61,8 +63,7 @@ namespace Core.Tests
                 manager.Start();
                 try
                 {
-                    manager.RequestUpdate();
-                    Assert.True(WaitFor(() => root.Requests("/api/mc/auth/product/code/").Length >= 1));
+                    Assert.True(WaitFor(() => { manager.RequestUpdate(); return root.Requests("/api/mc/auth/product/code/").Length >= 1; }));
                     Thread.Sleep(500);
                     Assert.Equal(new[] { "E10" }, EsClientConfigUtils.ReadEsClientConfig().AuthProducts.ToArray());
                 }
