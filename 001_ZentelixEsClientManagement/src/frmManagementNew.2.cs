@@ -277,7 +277,7 @@ namespace Zentelix.EsClient.Management
         {
             try
             {
-                object esresult = NetworkUtils.DoFunctionEsClientConfigService(serverIp, null, "UpdateProxyConfig", proxyConfig);
+                object esresult = NetworkUtils.DoFunctionEsClientConfigService(serverIp, null, "UpdateProxyConfig", new object[] { proxyConfig });
                 if (esresult != null)
                 {
                     var res = ((EsResult)esresult).StatusCode;
@@ -652,7 +652,7 @@ namespace Zentelix.EsClient.Management
                     TestConnectionResult testConnectionResult = null;
                     try
                     {
-                        object esresult = NetworkUtils.DoFunctionEsClientConfigService(settingCenterIPAddress, null, "TestConnection");
+                        object esresult = NetworkUtils.DoFunctionEsClientConfigService(settingCenterIPAddress, null, "TestConnection", null);
                         if (esresult != null)
                         {
                             testConnectionResult = (TestConnectionResult)esresult;
@@ -695,7 +695,7 @@ namespace Zentelix.EsClient.Management
                 TestConnectionResult testConnectionResult = null;
                 try
                 {
-                    object esresult = NetworkUtils.DoFunctionEsClientConfigService(settingCenterIPAddress, null, "TestConnection");
+                    object esresult = NetworkUtils.DoFunctionEsClientConfigService(settingCenterIPAddress, null, "TestConnection", null);
                     if (esresult != null)
                     {
                         testConnectionResult = (TestConnectionResult)esresult;

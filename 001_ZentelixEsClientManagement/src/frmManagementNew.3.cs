@@ -722,7 +722,7 @@ namespace Zentelix.EsClient.Management
 
         private void ReloadDBConfigConnection()
         {
-            NetworkUtils.DoFunctionDBConfigService(NetworkUtils.LocalHost, null, "Reload");
+            NetworkUtils.DoFunctionDBConfigService(NetworkUtils.LocalHost, null, "Reload", null);
         }
         #endregion
 

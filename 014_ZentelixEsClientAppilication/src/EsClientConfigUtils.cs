@@ -7,6 +7,8 @@ namespace Zentelix.EsClient.Appilication
     {
         private const string LOG_NAME = "EsClientConfigUtils";
 
+        private static readonly object _fileLock = new object();
+
         public static EsClientConfig ReadEsClientConfig()
         {
             return ReadEsClientConfig(LOG_NAME);
@@ -14,6 +16,7 @@ namespace Zentelix.EsClient.Appilication
 
         public static EsClientConfig ReadEsClientConfig(string logName)
         {
+            lock (_fileLock)
             try
             {
                 var filePath = PathUtils.EsClientConfigPath;
@@ -51,6 +54,7 @@ namespace Zentelix.EsClient.Appilication
 
         public static void SaveEsClientConfig(EsClientConfig config, string logName)
         {
+            lock (_fileLock)
             try
             {
                 File.WriteAllText(PathUtils.EsClientConfigPath, SerializationUtils.XmlSerialize(config));

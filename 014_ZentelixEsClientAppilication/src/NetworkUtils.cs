@@ -211,7 +211,7 @@ namespace Zentelix.EsClient.Appilication
 
                     // The remote call runs inside the try, so a port that does not answer falls
                     // through to the next one.
-                    return channel.GetType().GetMethod(funcName).Invoke(channel, parameters);
+                    return typeof(T).GetMethod(funcName).Invoke(channel, parameters);
                 }
                 catch (Exception) { }
             }
