@@ -38,6 +38,17 @@ namespace Zentelix.EsClient.Management
         private string LogFileName = "EsClientManagement";
         private string EsClientGetCustomerIdData = EsClientManagementRequestConst.EsClientGetCustomerIdData;
 
+        /// <summary>
+        /// No WinForms synchronization context on the UI thread: the handlers make their WCF calls
+        /// to the client service synchronously there, and under Mono such a call can otherwise wait
+        /// for a completion posted to the blocked UI thread until the binding's one-minute timeout.
+        /// Runs before the first form (a control) is constructed.
+        /// </summary>
+        static frmManagementNew()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+        }
+
         [DllImport("User32.dll", EntryPoint = "FindWindow")]
         private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
 
