@@ -27,6 +27,10 @@ namespace Zentelix.EsClient.Start
         public void Start()
         {
             FileLog.LogOperation(LogFileName, "Start");
+            // Made here once on a first start, before the services below read it from their threads.
+            EsClientDeviceUtils.ReadEsId();
+            // The saved proxy is the process's default proxy, as the management tool sets it at its start.
+            ProxySetHelper.SetGlobalProxy(ProxySetHelper.ReadProxyConfig());
             var provider = ResourceServiceProvider.Default;
             _dispatcher = new PluginDispatchServiceContainer();
             _upload = new DataUploadService();

@@ -52,7 +52,10 @@ namespace Zentelix.EsClient.Appilication
             request.Method = method;
             request.Timeout = timeout;
             request.ReadWriteTimeout = timeout;
-            if (!string.IsNullOrWhiteSpace(proxyAddress))
+            // A typed proxy (ESCAL-818) keeps only its host in the address, and its port and
+            // credentials apart; SetGlobalProxy puts it on the default proxy, which the request
+            // takes. Only the older untyped "host:port" form is set here.
+            if (!string.IsNullOrWhiteSpace(proxyAddress) && proxyAddress.Replace("://", "").Contains(":"))
                 request.Proxy = new WebProxy(proxyAddress.Contains("://") ? proxyAddress : "http://" + proxyAddress);
             if (data != null)
             {

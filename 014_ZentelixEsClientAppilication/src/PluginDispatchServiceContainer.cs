@@ -27,6 +27,8 @@ namespace Zentelix.EsClient.Appilication
         private readonly Dictionary<string, PluginConfig> _configs = new Dictionary<string, PluginConfig>();
         private readonly HashSet<string> _running = new HashSet<string>();
         private readonly Dictionary<string, DateTime> _nextRun = new Dictionary<string, DateTime>();
+        // One plugin object per scheduled typeKey: the plugins keep their state between runs.
+        private readonly Dictionary<string, IPlugin> _plugins = new Dictionary<string, IPlugin>();
 
         public PluginDispatchServiceContainer()
         {
@@ -75,6 +77,8 @@ namespace Zentelix.EsClient.Appilication
                 foreach (var timer in _timers.Values)
                     timer.Dispose();
                 _timers.Clear();
+                foreach (var typeKey in new List<string>(_plugins.Keys))
+                    ReleasePlugin(typeKey);
                 _configs.Clear();
                 IsStarted = false;
             }
@@ -133,6 +137,7 @@ namespace Zentelix.EsClient.Appilication
                 due = next > due ? next : due;
             }
             var context = new PluginExecuteContext(pluginConfig, products, Dns.GetHostName());
+            ReleasePlugin(pluginConfig.TypeKey);
             lock (_nextRun)
             {
                 _nextRun[pluginConfig.TypeKey] = DateTime.Now + due;
@@ -161,10 +166,16 @@ namespace Zentelix.EsClient.Appilication
                     _nextRun[typeKey] = scheduled + TimeSpan.FromSeconds(Math.Max(1, context.PluginConfig.CollectionInterval));
                 }
                 WriteRecord(typeKey, scheduled);
-                var type = Type.GetType(context.PluginConfig.AssemblyQualifiedName, true);
-                plugin = (IPlugin)Activator.CreateInstance(type);
+                lock (_plugins)
+                {
+                    if (!_plugins.TryGetValue(typeKey, out plugin))
+                    {
+                        plugin = (IPlugin)Activator.CreateInstance(Type.GetType(context.PluginConfig.AssemblyQualifiedName, true));
+                        Connection(plugin, ResourceServiceProvider, ServiceCallContext);
+                        _plugins[typeKey] = plugin;
+                    }
+                }
                 plugin.PluginExecuteContext = context;
-                Connection(plugin, ResourceServiceProvider, ServiceCallContext);
                 var result = plugin.Execute();
                 OperationLog(string.Format("Executed {0}: NeedUpload={1}", typeKey, result != null && result.NeedUpload));
                 if (result != null && result.NeedUpload)
@@ -176,17 +187,29 @@ namespace Zentelix.EsClient.Appilication
             }
             finally
             {
-                var serviceComponent = plugin as IServiceComponent;
-                if (serviceComponent != null)
-                    Disconnection(serviceComponent);
-                var disposer = plugin as IDisposable;
-                if (disposer != null)
-                    disposer.Dispose();
                 lock (_running)
                 {
                     _running.Remove(typeKey);
                 }
             }
+        }
+
+        /// <summary>
+        /// Disconnects and disposes the plugin object of a typeKey; its next run makes a new one.
+        /// </summary>
+        private void ReleasePlugin(string typeKey)
+        {
+            IPlugin plugin;
+            lock (_plugins)
+            {
+                if (!_plugins.TryGetValue(typeKey, out plugin))
+                    return;
+                _plugins.Remove(typeKey);
+            }
+            Disconnection(plugin as IServiceComponent);
+            var disposer = plugin as IDisposable;
+            if (disposer != null)
+                disposer.Dispose();
         }
 
         private void RequestUpload(PluginExecuteContext context, string dataContent)

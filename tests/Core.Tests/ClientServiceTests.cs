@@ -79,6 +79,40 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void CountingPluginsKeepTheirStateBetweenRuns()
+        {
+            using (var root = new ClientRoot())
+            {
+                var counter = Custom("PerformCounter", "", 1);
+                counter.AssemblyQualifiedName = "Zentelix.EsPlugin.Common.PerformCounterPlugin,Zentelix.EsPlugin.Common";
+                counter.Option = "MONOMEM||Mono Memory||Available Physical Memory";
+                // Every sample passes; it fires when 2 of the last 3 did, then is held back for an hour.
+                var warning = Custom("LockWaitTimeWarning", "", 1);
+                warning.AssemblyQualifiedName = "Zentelix.EsPlugin.Common.LockWaitTimeWarningPlugin,Zentelix.EsPlugin.Common";
+                warning.Option = "<WarningOption><WarningConditions><WarningCondition><WarningLevel>Warning</WarningLevel><WarningField>Value</WarningField>" +
+                    "<WarningInterval>3600</WarningInterval><Total>3</Total><Abnormal>2</Abnormal><AbnormalValue>-1</AbnormalValue>" +
+                    "<CompareOperator>Gt</CompareOperator></WarningCondition></WarningConditions></WarningOption>";
+                WriteCustomDefinition(counter, warning);
+                var upload = new DataUploadService();
+                ResourceServiceProvider.Default.AddService(typeof(IDataUploadService), upload);
+                var dispatcher = new PluginDispatchServiceContainer();
+                upload.Start();
+                dispatcher.Start();
+                try
+                {
+                    // The summary goes up after the tenth reading.
+                    Assert.True(WaitFor(() => root.Requests("/api/upload/PerformCounter").Length == 1, 40));
+                    Assert.Single(root.Requests("/api/upload/LockWaitTimeWarning"));
+                }
+                finally
+                {
+                    dispatcher.Stop();
+                    upload.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public void UnregisteredClientRunsNoBasePlugin()
         {
             using (var root = new ClientRoot(registered: false))

@@ -76,17 +76,34 @@ namespace Core.Tests
         }
 
         [Fact]
-        public void ProxyCheckAndOperationLogReachTheCloud()
+        public void ProxyCheckAndOperationLogReachTheCloudThroughTheProxyPort()
         {
             using (var root = new ClientRoot())
+            using (var proxy = new LoggingProxy())
             {
                 root.Answer("GET", "api/info", "ok");
                 root.Answer("POST", "zentelix/escloudlog/operationLogMessage", "true");
-                var viaCloud = new ProxyConfig { ProxyType = "2", ProxyAddress = "127.0.0.1", ProxyPort = root.Cloud.Port.ToString() };
-                Assert.True(ProxySetHelper.CheckProxy(viaCloud));
+                // The cloud by a name, not loopback, so that its requests take the proxy.
+                System.IO.File.WriteAllText(PathUtils.EsCloudUrlPath, System.IO.File.ReadAllText(PathUtils.EsCloudUrlPath).Replace("127.0.0.1", "escloud.test"));
+                var cloud = "http://escloud.test:" + root.Cloud.Port;
+                var typed = new ProxyConfig { ProxyType = "3", ProxyAddress = "127.0.0.1", ProxyPort = proxy.Port.ToString() };
+                Assert.True(ProxySetHelper.CheckProxy(typed));
+                // Saved and applied as the service's UpdateProxyConfig does.
+                ProxySetHelper.SaveProxyConfig(typed);
+                ProxySetHelper.SetGlobalProxy(typed);
 
                 RecordLogWriteHelper.AddOperationLog("Saved products", "OK");
                 Assert.True(WaitFor(() => root.Requests("/zentelix/escloudlog/operationLogMessage", "Saved products").Length == 1));
+                Assert.Contains("POST " + cloud + "/zentelix/escloudlog/operationLogMessage HTTP/1.1", proxy.Requests);
+
+                // The older untyped form carries the port in the address.
+                var config = EsClientConfigUtils.ReadEsClientConfig();
+                config.ProxyType = null;
+                config.ProxyAddress = "127.0.0.1:" + proxy.Port;
+                EsClientConfigUtils.SaveEsClientConfig(config);
+                System.Net.WebRequest.DefaultWebProxy = null;
+                Assert.Equal("token-1", LicenseUtils.GetAccessToken(config.ProxyAddress));
+                Assert.Contains("POST " + cloud + "/api/accesstoken HTTP/1.1", proxy.Requests);
             }
         }
 

@@ -57,7 +57,12 @@ namespace Core.Tests
         {
             using (var root = new ClientRoot())
             {
-                WithService(root, service =>
+                // A first start: the client service makes its esId, and its queue is bound to it.
+                using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Zentelix\EsClient"))
+                    key.DeleteValue("eSID", false);
+                var host = new Zentelix.EsClient.Start.ClientHost();
+                host.Start();
+                try
                 {
                     var session = Send("TestRemote", CommunicationType.Sync);
                     Assert.True(WaitFor(() => root.Requests(session, "ResponseFromEsclient", "Execute Success").Length == 1));
@@ -66,7 +71,11 @@ namespace Core.Tests
                     Assert.True(WaitFor(() => root.Requests(failed, "ResponseFromEsclient", "Test Remote Exception").Length == 1));
                     // The repeated session was logged as consumed once more but never run again.
                     Assert.Single(root.Requests(session, "ResponseFromEsclient"));
-                });
+                }
+                finally
+                {
+                    host.Stop();
+                }
             }
         }
 
@@ -100,57 +109,11 @@ namespace Core.Tests
             }
         }
 
-        /// <summary>A small HTTP CONNECT proxy on 127.0.0.1 that records what it tunnelled to.</summary>
-        private sealed class ConnectProxy : IDisposable
-        {
-            private readonly System.Net.Sockets.TcpListener _listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            public readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
-            public int Port { get { return ((System.Net.IPEndPoint)_listener.LocalEndpoint).Port; } }
-
-            public ConnectProxy()
-            {
-                _listener.Start();
-                new Thread(() =>
-                {
-                    try
-                    {
-                        while (true)
-                        {
-                            var client = _listener.AcceptTcpClient();
-                            new Thread(() => Tunnel(client)) { IsBackground = true }.Start();
-                        }
-                    }
-                    catch (Exception) { }
-                }) { IsBackground = true }.Start();
-            }
-
-            private void Tunnel(System.Net.Sockets.TcpClient client)
-            {
-                var stream = client.GetStream();
-                var head = new System.Text.StringBuilder();
-                while (!head.ToString().EndsWith("\r\n\r\n"))
-                    head.Append((char)stream.ReadByte());
-                var target = head.ToString().Split(' ')[1].Split(':');
-                Requests.Enqueue(head.ToString().Split('\r')[0]);
-                var server = new System.Net.Sockets.TcpClient(target[0], int.Parse(target[1]));
-                var reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
-                stream.Write(reply, 0, reply.Length);
-                var upstream = server.GetStream();
-                new Thread(() => { try { upstream.CopyTo(stream); } catch (Exception) { } }) { IsBackground = true }.Start();
-                try { stream.CopyTo(upstream); } catch (Exception) { }
-            }
-
-            public void Dispose()
-            {
-                _listener.Stop();
-            }
-        }
-
         [Fact]
         public void ConfiguredProxyTunnelsTheBrokerConnection()
         {
             using (var root = new ClientRoot())
-            using (var proxy = new ConnectProxy())
+            using (var proxy = new LoggingProxy())
             {
                 ProxySetHelper.SaveProxyConfig(new ProxyConfig { ProxyType = "2", ProxyAddress = "127.0.0.1", ProxyPort = proxy.Port.ToString() });
                 WithService(root, service =>
