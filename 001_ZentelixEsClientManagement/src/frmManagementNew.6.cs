@@ -133,7 +133,7 @@ namespace Zentelix.EsClient.Management
         }
 
         /// <summary>
-        /// The cloud access token of the saved licence, asked for once.
+        /// The cloud access token of the licence being set up, asked for once.
         /// </summary>
         private string _accessToken
         {
@@ -141,7 +141,7 @@ namespace Zentelix.EsClient.Management
             {
                 if (string.IsNullOrEmpty(_token))
                 {
-                    _token = LicenseUtils.GetAccessToken(_esClientConfig.ProxyAddress);
+                    _token = LicenseUtils.GetAccessToken(_license, null, _esClientConfig.ProxyAddress);
                 }
                 return _token;
             }
@@ -332,6 +332,7 @@ namespace Zentelix.EsClient.Management
             {
                 address = currentRegisters[index].SettingCenterAddress.Trim();
                 isLocal = GetAllLocalIP().Contains(address.Split(':')[0]);
+                license.RegisterCode = EsClientRegisterCodeUtils.ReadLocalRegisterCode();
             }
             else
             {

@@ -46,15 +46,21 @@ namespace Zentelix.EsClient.Appilication
             return GetAccessToken(null, proxyAddress);
         }
 
-        /// <summary>
-        /// Asks the cloud for an access token for this licence ({EsCloudApi}/accesstoken); the old
-        /// token, when given, is sent along to be replaced. Returns an empty string on failure.
-        /// </summary>
         public static string GetAccessToken(string oldToken, string proxyAddress)
+        {
+            return GetAccessToken(null, oldToken, proxyAddress);
+        }
+
+        /// <summary>
+        /// Asks the cloud for an access token for the given licence, or the saved one when none is
+        /// given ({EsCloudApi}/accesstoken); the old token, when given, is sent along to be
+        /// replaced. Returns an empty string on failure.
+        /// </summary>
+        public static string GetAccessToken(EsLicense license, string oldToken, string proxyAddress)
         {
             try
             {
-                EsLicense license = ReadEsLicense();
+                license = license ?? ReadEsLicense();
                 string data = string.Format("customerId={0}&registerCode={1}&esAccount={2}&oldToken={3}",
                     HttpUtility.UrlEncode(license.CustomerID), HttpUtility.UrlEncode(license.RegisterCode),
                     HttpUtility.UrlEncode(license.EsAccount), HttpUtility.UrlEncode(oldToken ?? string.Empty));

@@ -47,32 +47,46 @@ namespace Management.Tests
         }
 
         [Fact]
-        public void ServiceCode_ListsCentres_NewCentreActivatesAndSaves()
+        public void ServiceCode_ListsCentres_ChosenCentreActivatesAndSaves()
         {
-            Env.Reset("POST /api/customer/validate", Validate,
-                      "GET /api/customer/C1/registers", "[{\"SettingCenterAddress\":\"127.0.0.1:7512\",\"DeviceName\":\"srv1\",\"PlacementPoint\":\"room\"},{\"SettingCenterAddress\":\":7512\",\"DeviceName\":\"x\"}]",
+            // A first setup: install mode, no saved licence, the login's service code lists the
+            // centres, the first of them at this machine's address.
+            string ip = frmManagementNew.GetAllLocalIP().First(a => !a.Contains(":"));
+            Env.Reset("POST /api/user/login", "{\"code\":\"0\",\"UserId\":\"u1\",\"ServiceCode\":\"ABCD1234\"}",
+                      "POST /api/customer/validate", Validate, "GET /api/EsClientConfig/EnableProducts", Env.EnableProducts,
+                      "GET /api/customer/C1/registers", "[{\"SettingCenterAddress\":\"" + ip + ":7512\",\"DeviceName\":\"srv1\",\"PlacementPoint\":\"room\"},{\"SettingCenterAddress\":\":7512\",\"DeviceName\":\"x\"}]",
                       "POST /api/customer/C1/activate", "{\"code\":\"0\"}",
+                      "POST /api/customer/C1/placementpoint", "0",
                       "POST /api/EsClientConfig/ProductCodeServerRole", "0",
                       "POST /api/EsClientConfig/_default", "0");
-            Env.License();
-            using (var form = Ui.Open())
+            using (var form = Ui.Open(install: true))
             {
-                Ui.Select(form, "tabPage_SettingCenter");
-                Ui.Get<TextBox>(form, "txtServiceCode").Text = "ABCD1234";
+                Ui.Get<TextBox>(form, "txtUserAccount").Text = "cust@example.com";
+                Ui.Get<TextBox>(form, "txtUserPWD").Text = "pw";
+                Assert.Empty(Ui.Run(() => Ui.Click(form, "btnNext_Click")));
                 var centres = Ui.Get<ListBox>(form, "radioListBox1");
                 Assert.Equal(new object[] { "srv1-room" }, centres.Items.Cast<object>().ToArray());
-                Assert.Contains("TestConnection", Env.Calls);
+                Assert.Equal(0, centres.SelectedIndex);
                 Assert.Equal("連接成功", Ui.Get<Label>(form, "lblsettingCenterMsg").Text);
+                Assert.Empty(Ui.Run(() => Ui.Click(form, "btnNext_Click")));
 
-                Ui.Call(form, "linkNewSettingCenter_LinkClicked", form, null);
-                Assert.Equal("本機為設置中心", centres.SelectedItem);
-                Assert.Equal(new[] { "儲存成功" }, Ui.Run(() => Ui.Click(form, "btnNext_Click")));
+                Ui.Get<CheckedListBox>(form, "chkListProducts").SetItemChecked(0, true);
+                Ui.Get<CheckedListBox>(form, "chkListProducts").SelectedIndex = 0;
+                Ui.Get<CheckedListBox>(form, "clbServerRoles").SetItemChecked(0, true);
+                Ui.Get<TextBox>(form, "txtInstallPath").Text = Path.GetTempPath();
+                Assert.Empty(Ui.Run(() => Ui.Click(form, "btnNext_Click")));
+                Assert.Equal("tabPage_db", Ui.Get<TabControl>(form, "tabControl1").SelectedTab.Name);
             }
+            string code = EsClientRegisterCodeUtils.ReadLocalRegisterCode();
+            Assert.NotEmpty(code);
             var requests = Env.Requests();
-            Assert.Contains(requests, r => r.StartsWith("POST /api/customer/C1/activate?token=tok serviceCode=ABCD1234&"));
-            Assert.Contains(requests, r => r.StartsWith("POST /api/EsClientConfig/ProductCodeServerRole?customerId=C1"));
+            Assert.Contains(requests, r => r.StartsWith("POST /api/accesstoken? customerId=C1&registerCode=" + code + "&"));
+            Assert.Contains(requests, r => r.StartsWith("POST /api/customer/C1/activate?token=tok serviceCode=ABCD1234&registerCode=" + code + "&"));
+            Assert.Contains(requests, r => r.StartsWith("POST /api/customer/C1/placementpoint? serviceCode=ABCD1234&registerCode=" + code + "&"));
+            Assert.Contains(requests, r => r.StartsWith("POST /api/EsClientConfig/ProductCodeServerRole?customerId=C1&registerCode=" + code + "&"));
             var license = LicenseUtils.ReadEsLicense();
             Assert.Equal("C1", license.CustomerID);
+            Assert.Equal(code, license.RegisterCode);
             Assert.Equal(MD5Hex("ABCD1234__EsClient__p"), license.EsAccount);
             var config = EsClientConfigUtils.ReadEsClientConfig();
             Assert.True(config.IsSettingCenter);
