@@ -33,7 +33,8 @@ namespace DispatchPublisher
 
         /// <summary>
         /// DispatchPublisher.exe --routing C__E --key ESACCOUNT --typekey TestRemote [--async] [--content X]
-        ///   [--callback URL] [--session ID] [--host localhost] [--port 5672] [--user U] [--password P] [--tamper]
+        ///   [--callback URL] [--session ID] [--device ESID] [--host localhost] [--port 5672] [--user U] [--password P] [--tamper]
+        /// The header's deviceId is the client's esId, from the routing key unless --device is given.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -54,7 +55,8 @@ namespace DispatchPublisher
                 {
                     typeKey = options["typekey"],
                     communicationType = options.ContainsKey("async") ? CommunicationType.Async : CommunicationType.Sync,
-                    callbakeApi = options["callback"]
+                    callbakeApi = options["callback"],
+                    deviceId = options.ContainsKey("device") ? options["device"] : options["routing"].Substring(options["routing"].IndexOf("__") + 2)
                 },
                 body = new DispatchMessageBody { content = options["content"] }
             };

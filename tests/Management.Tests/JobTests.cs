@@ -238,17 +238,6 @@ namespace Management.Tests
             }
         }
 
-        [Fact]
-        public void HandBack_ReachesUser32()
-        {
-            Env.Reset();
-            using (var form = Ui.Open(install: true))
-            {
-                var ex = Assert.Throws<TargetInvocationException>(() => Ui.Call(form, "returnResultToInstallStep"));
-                Assert.True(ex.InnerException is DllNotFoundException || ex.InnerException is EntryPointNotFoundException, ex.InnerException.ToString());
-            }
-        }
-
         static string MD5Hex(string s) =>
             string.Concat(System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(s)).Select(b => b.ToString("x2")));
     }

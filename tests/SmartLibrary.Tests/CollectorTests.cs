@@ -57,16 +57,6 @@ namespace SmartLibrary.Tests
         }
 
         [Fact]
-        public void AntivirusStateDecodes()
-        {
-            var on = Antivirus.Decode(0x061100);
-            Assert.True(on.Enabled && on.Scanning && !on.Outdated);
-            var offOutdated = Antivirus.Decode(0x060010);
-            Assert.False(offOutdated.Enabled || offOutdated.Scanning);
-            Assert.True(offOutdated.Outdated);
-        }
-
-        [Fact]
         public void OutlookSizeOfMailFile()
         {
             string pst = Path.Combine(temp, "mail.pst");

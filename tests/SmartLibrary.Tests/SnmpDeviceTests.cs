@@ -101,6 +101,7 @@ namespace SmartLibrary.Tests
             Assert.Equal("ST4000VN008", nas.Single(n => n.DeviceID == nasB.ID).DiskDriveRecords.Single().Model);
             Assert.All(nas, n => Assert.Equal(n.DiskDriveRecords.Count, Count("DiskDriveInfo", n.InfoID)));
             Assert.Equal(2L, Db.Scalar<long>("SELECT COUNT(*) FROM DeviceRecords WHERE No = 6 AND MIB IN (2, 3)")); // MatchMIB result kept
+            Assert.StartsWith("Linux", new DeviceInfoControl().GetModel(nasA));
 
             var raid = new RaidInfoControl().GetInfo();
             Assert.Equal(2, raid.Count);

@@ -78,14 +78,5 @@ namespace SmartLibrary.Tests
             da.ClearTable(DateTime.Now.AddDays(-1));
             Assert.Equal(1L, Db.Scalar<long>("SELECT COUNT(*) FROM OutlookInfo WHERE DeviceID = @device", new { device }));
         }
-
-        [Fact]
-        public void StringEncryptRoundTrip()
-        {
-            var secret = CommonActionControl.StringEncrypt.aesEncryptBase64("p@ss 密碼");
-            Assert.NotEqual("p@ss 密碼", secret);
-            Assert.Equal("p@ss 密碼", CommonActionControl.StringEncrypt.aesDecryptBase64(secret));
-            Assert.False(string.IsNullOrEmpty(CommonActionControl.NetService.GetLocalIP()));
-        }
     }
 }

@@ -124,8 +124,6 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                         //Insert
                         if (item.Operator == "I")
                         {
-                            // This positional insert supplies ten values. The table's leading
-                            // columns must line up with this order.
                             strCommands += @"Insert Into DeviceRecords(ID,Ip,Port,Acc,Pwd,No,Model,Placement,CreateDateTime,ModifyDateTime) Values(@ID,@Ip,@Port,@Acc,@Pwd,@No,@Model,@Placement,@CreateDateTime,@ModifyDateTime);";
                         }
 
