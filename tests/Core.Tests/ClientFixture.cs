@@ -22,13 +22,30 @@ namespace Core.Tests
 
         private static readonly int CloudPort = StubServer.FreePort();
 
+        // The client service may run in this process beside the cloud stand-in and the publisher,
+        // whose blocking calls outgrow Mono's slowly growing thread pool.
+        static ClientRoot()
+        {
+            System.Threading.ThreadPool.SetMinThreads(32, 32);
+        }
+
         public ClientRoot(bool registered = true)
         {
             foreach (var dir in new[] { "config", "Data", "Logs" })
             {
                 var path = Path.Combine(PathUtils.RootPath, dir);
-                if (Directory.Exists(path))
-                    Directory.Delete(path, true);
+                for (int i = 0; Directory.Exists(path); i++)
+                {
+                    try
+                    {
+                        Directory.Delete(path, true);
+                    }
+                    // A stopped service's last pass may still be writing its logs.
+                    catch (IOException) when (i < 10)
+                    {
+                        System.Threading.Thread.Sleep(300);
+                    }
+                }
             }
             // The client sets the process-wide proxy; each test starts without one.
             System.Net.WebRequest.DefaultWebProxy = null;

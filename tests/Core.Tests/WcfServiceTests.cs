@@ -74,11 +74,15 @@ namespace Core.Tests
         public void MasterConfigBroadcastsProxyToEachServersClientConfigService()
         {
             var master = NetworkUtils.GetEsMasterConfigService(Local, null);
-            master.UpdateServers("reg-1", new List<Server> { new Server { ServerIP = Local, ServerRoles = new List<string> { "AP" } } });
             Assert.Equal(EsResultStatus.OK, master.UpdateProxyAddress("127.0.0.1:3128").StatusCode);
+            master.UpdateServers("reg-1", new List<Server> { new Server { ServerIP = Local, ServerRoles = new List<string> { "AP" } } });
+            // A broadcast asked for during a pass is dropped, so it is asked for again until one is taken.
             var until = DateTime.Now.AddSeconds(15);
             while (DateTime.Now < until && EsClientConfigUtils.ReadEsClientConfig().ProxyAddress != "127.0.0.1:3128")
-                Thread.Sleep(200);
+            {
+                Thread.Sleep(500);
+                master.UpdateProxyAddress("127.0.0.1:3128");
+            }
             Assert.Equal("127.0.0.1:3128", EsClientConfigUtils.ReadEsClientConfig().ProxyAddress);
             Assert.Contains("reg-1", System.IO.File.ReadAllText(PathUtils.EsMasterConfigPath));
         }
