@@ -14,6 +14,7 @@ namespace SmartLibrary.Tests
         [Fact]
         public void SoftwareSnapshotReplacesThePreviousOne()
         {
+            Db.Control(); // the run's database is removed before the library first opens it
             var roles = new List<string> { Guid.NewGuid().ToString() };
             new SoftwareInfoControl().GetInfo(roles);
             var info = new SoftwareInfoControl().GetInfo(roles);
