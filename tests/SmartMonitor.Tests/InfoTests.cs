@@ -96,12 +96,11 @@ namespace SmartMonitor.Tests
             Assert.Equal(1L, Env.Scalar<long>("SELECT FailedJobRuns FROM VeeamInfo WHERE DeviceID = @ID", new { veeam.ID }));
             Env.Message("Data/Backup/VeeamInfo", veeam.ID.ToString("N"));
 
-            // iLO's Redfish is read over HTTPS: the stand-in serves it with a certificate made here
+            // iLO's Redfish is read over HTTPS: the stand-in serves it with the fixed test key (see bmc.pem)
             int port = HttpStub.StubServer.FreePort();
-            string cert = Path.Combine(Env.Temp, "bmc");
-            Run("openssl", $"req -x509 -newkey rsa:2048 -nodes -keyout {cert}.pem -out {cert}.crt -days 2 -subj /CN=127.0.0.1");
-            Run("openssl", $"x509 -in {cert}.crt -outform DER -out {cert}.cer");
-            Run("openssl", $"rsa -in {cert}.pem -outform PVK -pvk-none -out {cert}.pvk");
+            string cert = Path.Combine(Env.Temp, "bmc"), pem = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bmc.pem");
+            Run("openssl", $"x509 -in {pem} -outform DER -out {cert}.cer");
+            Run("openssl", $"rsa -in {pem} -outform PVK -pvk-none -out {cert}.pvk");
             HttpStub.StubServer.InstallCertificate(port, cert + ".cer", cert + ".pvk");
             string data = Path.Combine(Env.Temp, "bmc-data");
             Directory.CreateDirectory(Path.Combine(data, "GET/redfish/v1/systems"));
@@ -110,10 +109,11 @@ namespace SmartMonitor.Tests
             using (var bmc = HttpStub.StubServer.Start(data, new int[0], new[] { port }))
             {
                 var ilo = Env.Device(Item.iLO, port, "127.0.0.1:" + port);
-                // Mono's TLS client and HttpListener now and then drop a first handshake; the plugin runs once more then
-                for (int i = 0; i < 3 && Env.Scalar<long>("SELECT COUNT(*) FROM iLOInfo WHERE DeviceID = @ID", new { ilo.ID }) == 0; i++)
-                    new Info.RMS.iLO().Execute();
-                Assert.Equal("Critical", Env.Scalar<string>("SELECT FansHealth FROM iLOInfo WHERE DeviceID = @ID", new { ilo.ID }));
+                long seen = Env.Scalar<long>("SELECT IFNULL(MAX(rowid), 0) FROM ExceptionLog");
+                new Info.RMS.iLO().Execute();
+                // when the row is missing, the failure shows the ExceptionLog rows
+                string stored = Env.Scalar<string>("SELECT FansHealth FROM iLOInfo WHERE DeviceID = @ID", new { ilo.ID });
+                Assert.True(stored == "Critical", stored + "\nExceptionLog:\n" + Env.Scalar<string>("SELECT group_concat(ExHelpLink || ' ' || ExContent, char(10)) FROM ExceptionLog WHERE rowid > @seen", new { seen }));
                 Env.Message("Data/RMS/iLO", "srv1");
             }
         }
