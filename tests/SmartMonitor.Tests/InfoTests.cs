@@ -96,25 +96,30 @@ namespace SmartMonitor.Tests
             Assert.Equal(1L, Env.Scalar<long>("SELECT FailedJobRuns FROM VeeamInfo WHERE DeviceID = @ID", new { veeam.ID }));
             Env.Message("Data/Backup/VeeamInfo", veeam.ID.ToString("N"));
 
-            // iLO's Redfish is read over HTTPS: the stand-in serves it with the fixed test key (see bmc.pem)
-            int port = HttpStub.StubServer.FreePort();
+            // iLO's Redfish is read over HTTPS: two stand-ins, each one device's BMC, serve it with the fixed test key (see bmc.pem)
             string cert = Path.Combine(Env.Temp, "bmc"), pem = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bmc.pem");
             Run("openssl", $"x509 -in {pem} -outform DER -out {cert}.cer");
             Run("openssl", $"rsa -in {pem} -outform PVK -pvk-none -out {cert}.pvk");
-            HttpStub.StubServer.InstallCertificate(port, cert + ".cer", cert + ".pvk");
-            string data = Path.Combine(Env.Temp, "bmc-data");
-            Directory.CreateDirectory(Path.Combine(data, "GET/redfish/v1/systems"));
-            File.WriteAllText(Path.Combine(data, "GET/redfish/v1/systems/_default"), "{\"Members\":[{\"@odata.id\":\"/redfish/v1/systems/1/\"}]}");
-            File.WriteAllText(Path.Combine(data, "GET/redfish/v1/systems/1"), "{\"UUID\":\"u-1\",\"HostName\":\"srv1\",\"Model\":\"DL380\",\"BiosVersion\":\"U30\",\"SerialNumber\":\"SN1\",\"Oem\":{\"Hpe\":{\"HostOS\":{\"OsName\":\"Linux\"},\"AggregateHealthStatus\":{\"AgentlessManagementService\":\"Ready\",\"Fans\":{\"Status\":{\"Health\":\"Critical\"}},\"Memory\":{\"Status\":{\"Health\":\"OK\"}}}}}}");
-            using (var bmc = HttpStub.StubServer.Start(data, new int[0], new[] { port }))
+            var bmcs = new List<HttpStub.StubServer>(); var ilos = new List<DeviceInfoClass.Row>();
+            foreach (var fans in new[] { "Critical", "OK" })
             {
-                var ilo = Env.Device(Item.iLO, port, "127.0.0.1:" + port);
+                int port = HttpStub.StubServer.FreePort();
+                HttpStub.StubServer.InstallCertificate(port, cert + ".cer", cert + ".pvk");
+                string data = Path.Combine(Env.Temp, "bmc-" + port);
+                Directory.CreateDirectory(Path.Combine(data, "GET/redfish/v1/systems"));
+                File.WriteAllText(Path.Combine(data, "GET/redfish/v1/systems/_default"), "{\"Members\":[{\"@odata.id\":\"/redfish/v1/systems/1/\"}]}");
+                File.WriteAllText(Path.Combine(data, "GET/redfish/v1/systems/1"), "{\"UUID\":\"u-1\",\"HostName\":\"srv" + port + "\",\"Model\":\"DL380\",\"BiosVersion\":\"U30\",\"SerialNumber\":\"SN1\",\"Oem\":{\"Hpe\":{\"HostOS\":{\"OsName\":\"Linux\"},\"AggregateHealthStatus\":{\"AgentlessManagementService\":\"Ready\",\"Fans\":{\"Status\":{\"Health\":\"" + fans + "\"}},\"Memory\":{\"Status\":{\"Health\":\"OK\"}}}}}}");
+                bmcs.Add(HttpStub.StubServer.Start(data, new int[0], new[] { port }));
+                ilos.Add(Env.Device(Item.iLO, port, "127.0.0.1:" + port));
+            }
+            using (bmcs[0]) using (bmcs[1])
+            {
                 long seen = Env.Scalar<long>("SELECT IFNULL(MAX(rowid), 0) FROM ExceptionLog");
                 new Info.RMS.iLO().Execute();
-                // when the row is missing, the failure shows the ExceptionLog rows
-                string stored = Env.Scalar<string>("SELECT FansHealth FROM iLOInfo WHERE DeviceID = @ID", new { ilo.ID });
-                Assert.True(stored == "Critical", stored + "\nExceptionLog:\n" + Env.Scalar<string>("SELECT group_concat(ExHelpLink || ' ' || ExContent, char(10)) FROM ExceptionLog WHERE rowid > @seen", new { seen }));
-                Env.Message("Data/RMS/iLO", "srv1");
+                // each device's row holds its own BMC's host and fans; when one is missing, the failure shows the ExceptionLog rows
+                string stored = string.Join(" ", ilos.Select(d => Env.Scalar<string>("SELECT HostName || ':' || FansHealth FROM iLOInfo WHERE DeviceID = @ID", new { d.ID })));
+                Assert.True(stored == $"srv{ilos[0].Port}:Critical srv{ilos[1].Port}:OK", stored + "\nExceptionLog:\n" + Env.Scalar<string>("SELECT group_concat(ExHelpLink || ' ' || ExContent, char(10)) FROM ExceptionLog WHERE rowid > @seen", new { seen }));
+                foreach (var d in ilos) Env.Message("Data/RMS/iLO", "srv" + d.Port);
             }
         }
 

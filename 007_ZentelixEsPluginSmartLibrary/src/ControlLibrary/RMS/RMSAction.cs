@@ -23,10 +23,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
             DbActionControl da = new DbActionControl();
             try
             {
-                RedfishHelper rh = new RedfishHelper();
                 List<Row> dt = da.LoadDevices(Item.iDRAC);
-                // Devices are queried in parallel, and the same RedfishHelper and DbActionControl
-                // instances are shared by all iterations.
+                // Devices are queried in parallel, each with its own RedfishHelper; the same
+                // DbActionControl instance is shared by all iterations.
                 Parallel.ForEach(dt, device => {
                     try
                     {
@@ -40,7 +39,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
                         if (device.Pwd != null && !string.IsNullOrEmpty(device.Pwd)) Partinfo.UserPwd = CommonActionControl.StringEncrypt.aesDecryptBase64(device.Pwd);       //解密
                         if (!string.IsNullOrEmpty(Partinfo.ServerIP) && Partinfo.ServerIP != "0.0.0.0")
                         {
-                            rh.DellDevices(Partinfo);
+                            new RedfishHelper().DellDevices(Partinfo);
                             da.InsertData(Partinfo);
                             // infos is a plain List filled from parallel iterations, so the order
                             // of results does not follow the device order.
@@ -77,7 +76,6 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
             DbActionControl da = new DbActionControl();
             try
             {
-                RedfishHelper rh = new RedfishHelper();
                 List<Row> dt = da.LoadDevices(Item.iLO);
                 Parallel.ForEach(dt, device =>
                 {
@@ -93,7 +91,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
                         {
                             // The HP query runs before the insert so the stored row carries the
                             // values filled in by HpDevices.
-                            rh.HpDevices(Partinfo);
+                            new RedfishHelper().HpDevices(Partinfo);
                             da.InsertData(Partinfo);
                             infos.Add(Partinfo);
                         }
@@ -126,7 +124,6 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
             DbActionControl da = new DbActionControl();
             try
             {
-                RedfishHelper rh = new RedfishHelper();
                 List<Row> dt = da.LoadDevices(Item.IMM);
                 Parallel.ForEach(dt, device =>
                 {
@@ -142,7 +139,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
                         {
                             // Unlike the Dell and HP paths, results here are only returned and
                             // never passed to InsertData.
-                            rh.LenovoDevices(Partinfo);
+                            new RedfishHelper().LenovoDevices(Partinfo);
                             infos.Add(Partinfo);
                         }
                     }
