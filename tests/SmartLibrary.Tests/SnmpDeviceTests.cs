@@ -134,15 +134,15 @@ namespace SmartLibrary.Tests
         }
 
         [Fact]
-        public void UpsReadsRemainingMinutesTemperatureAndHighestOutputLoad()
+        public void UpsReadsChargeRemainingTemperatureAndHighestOutputLoad()
         {
             var upsA = a.Device(DeviceInfoClass.Item.Ups); var upsB = b.Device(DeviceInfoClass.Item.Ups);
 
             var ups = new UpsInfoControl().GetInfo();
 
-            Assert.Equal("45 31 37", string.Join(" ", ups.Where(u => u.DeviceID == upsA.ID).Select(u => $"{u.BtteryCapacity} {u.BatteryTemperature} {u.BatteryOutput}")));
-            Assert.Equal("12 44 80", string.Join(" ", ups.Where(u => u.DeviceID == upsB.ID).Select(u => $"{u.BtteryCapacity} {u.BatteryTemperature} {u.BatteryOutput}")));
-            Assert.Equal(12m, Db.Scalar<decimal>("SELECT BtteryCapacity FROM UpsInfo WHERE DeviceID = @ID AND BatteryOutput = 80", new { upsB.ID }));
+            Assert.Equal("88 31 37", string.Join(" ", ups.Where(u => u.DeviceID == upsA.ID).Select(u => $"{u.BtteryCapacity} {u.BatteryTemperature} {u.BatteryOutput}")));
+            Assert.Equal("64 44 80", string.Join(" ", ups.Where(u => u.DeviceID == upsB.ID).Select(u => $"{u.BtteryCapacity} {u.BatteryTemperature} {u.BatteryOutput}")));
+            Assert.Equal(64m, Db.Scalar<decimal>("SELECT BtteryCapacity FROM UpsInfo WHERE DeviceID = @ID AND BatteryOutput = 80", new { upsB.ID }));
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace SmartMonitor.Tests
             File.WriteAllText(Path.Combine(Temp, "mosquitto.conf"), $"listener {MqttPort} 127.0.0.1\nallow_anonymous true\n");
             Start("/usr/sbin/mosquitto", $"-c {Temp}/mosquitto.conf");
             SnmpPort = Snmpd("plain", "");
-            UpsPort = Snmpd("ups", "override .1.3.6.1.2.1.33.1.2.3.0 integer 25\noverride .1.3.6.1.2.1.33.1.2.7.0 integer 31\noverride .1.3.6.1.2.1.33.1.4.4.1.5.1 integer 40\n");
+            UpsPort = Snmpd("ups", "override .1.3.6.1.2.1.33.1.2.4.0 integer 25\noverride .1.3.6.1.2.1.33.1.2.7.0 integer 31\noverride .1.3.6.1.2.1.33.1.4.4.1.5.1 integer 40\n");
             Http = HttpStub.StubServer.Start(Path.Combine(Temp, "http"));
             Answer("POST/slack", "ok");
 

@@ -26,7 +26,7 @@ namespace SmartMonitor.Tests
             new object[] { typeof(Warn.Esxi.RamUsage), Item.Esxi, "EsxiRam", 90, string.Format(Row, "EsxiInfo", "RamUsage", 95, 50) },
             new object[] { typeof(Warn.Mac.CpuUsage), Item.Mac, "MacCpu", 90, string.Format(Row, "MacInfo", "CpuUsage", 95, 50) },
             new object[] { typeof(Warn.NAS.CpuUsage), Item.Nas, "NasCpu", 90, string.Format(Row, "NasInfo", "CpuUsage", 95, 50) },
-            // UPS capacity (minutes left) alarms below its limit
+            // UPS capacity (charge %) alarms below its limit
             new object[] { typeof(Warn.UPS.Capacity), Item.Ups, "UpsCapacity", 10, string.Format(Row, "UpsInfo", "BtteryCapacity", 5, 30) },
             new object[] { typeof(Warn.RMS.iLO.HealthFans), Item.iLO, "iLOHealthFans", 1, string.Format(Row, "iLOInfo", "FansHealth", "'Critical'", "'OK'") },
             new object[] { typeof(Warn.Backup.VeeamFailure), Item.Veeam, "VeeamBackup", 1, string.Format(Row, "VeeamInfo", "FailedJobRuns", 2, 0) },

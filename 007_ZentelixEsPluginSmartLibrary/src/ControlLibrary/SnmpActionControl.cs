@@ -29,7 +29,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
         private const string synologyRaidEntry = "1.3.6.1.4.1.6574.3.1.1";
         private const string asustorEnterprise = "1.3.6.1.4.1.44738";
         private const string upsIdent = "1.3.6.1.2.1.33.1.1";
-        private const string upsEstimatedMinutesRemaining = "1.3.6.1.2.1.33.1.2.3.0";
+        private const string upsEstimatedChargeRemaining = "1.3.6.1.2.1.33.1.2.4.0";
         private const string upsBatteryTemperature = "1.3.6.1.2.1.33.1.2.7.0";
         private const string upsOutputPercentLoad = "1.3.6.1.2.1.33.1.4.4.1.5";
         private const decimal GB = 1024m * 1024m * 1024m;
@@ -204,16 +204,16 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
         }
 
         /// <summary>
-        /// UPS (UPS-MIB, RFC 1628): estimated minutes remaining, battery temperature (°C) and the highest
+        /// UPS (UPS-MIB, RFC 1628): estimated charge remaining (%), battery temperature (°C) and the highest
         /// output load (%) over the output lines
         /// </summary>
         public void GetUpsInfo(string ip, int port, string community, out decimal capacity, out decimal temperature, out decimal outputLoad)
         {
             var snmp = new SimpleSnmp(ip, port, community);
-            var values = snmp.Get(SnmpVersion.Ver2, new[] { upsEstimatedMinutesRemaining, upsBatteryTemperature }).ToDictionary(x => x.Key.ToString(), x => ToDecimal(x.Value.ToString()));
+            var values = snmp.Get(SnmpVersion.Ver2, new[] { upsEstimatedChargeRemaining, upsBatteryTemperature }).ToDictionary(x => x.Key.ToString(), x => ToDecimal(x.Value.ToString()));
             var loads = Walk(snmp, upsOutputPercentLoad).Values.Select(ToDecimal).ToList();
             if (values.Count == 0 && loads.Count == 0) throw new SnmpException("no UPS-MIB at " + ip);
-            values.TryGetValue(upsEstimatedMinutesRemaining, out capacity);
+            values.TryGetValue(upsEstimatedChargeRemaining, out capacity);
             values.TryGetValue(upsBatteryTemperature, out temperature);
             outputLoad = loads.Count > 0 ? loads.Max() : 0;
         }

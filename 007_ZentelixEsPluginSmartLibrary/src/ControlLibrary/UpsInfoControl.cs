@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 {
     /// <summary>
-    /// UPS 工作資訊: estimated minutes remaining, battery temperature and output load (UPS-MIB, RFC 1628)
+    /// UPS 工作資訊: estimated charge remaining (%), battery temperature and output load (UPS-MIB, RFC 1628)
     /// of every UPS over SNMP; each reading is saved, and the saved readings are returned.
     /// </summary>
     public class UpsInfoControl
