@@ -48,6 +48,25 @@ namespace Core.Tests
             return condition();
         }
 
+        /// <summary>The scheduler and the upload service, as the client service runs them, while the check runs.</summary>
+        private static void WithDispatcher(Action check)
+        {
+            var upload = new DataUploadService();
+            ResourceServiceProvider.Default.AddService(typeof(IDataUploadService), upload);
+            var dispatcher = new PluginDispatchServiceContainer();
+            upload.Start();
+            dispatcher.Start();
+            try
+            {
+                check();
+            }
+            finally
+            {
+                dispatcher.Stop();
+                upload.Stop();
+            }
+        }
+
         [Fact]
         public void ScheduledPluginsRunOnTheirIntervalsAndUploadsReachTheCloud()
         {
@@ -55,22 +74,12 @@ namespace Core.Tests
             {
                 WriteCustomDefinition(Custom("ServerStatus", "ServerStatusPlugin", 1), Custom("HeartBeat", "HeartBeatPlugin", 3600),
                     Custom("HrStatus", "ServerStatusPlugin", 1, "HR"));
-                var upload = new DataUploadService();
-                ResourceServiceProvider.Default.AddService(typeof(IDataUploadService), upload);
-                var dispatcher = new PluginDispatchServiceContainer();
-                upload.Start();
-                dispatcher.Start();
-                try
+                WithDispatcher(() =>
                 {
                     Assert.True(WaitFor(() => root.Requests("/api/upload/ServerStatus").Length >= 2));
                     Assert.True(WaitFor(() => root.Requests("/api/upload/HeartBeat").Length == 1));
                     Assert.Contains("SVC00001", root.Requests("/api/upload/HeartBeat")[0].Replace("\\\"", "\""));
-                }
-                finally
-                {
-                    dispatcher.Stop();
-                    upload.Stop();
-                }
+                });
                 // HR is installed nowhere and authorised for nobody: its plugin never ran.
                 Assert.Empty(root.Requests("/api/upload/HrStatus"));
                 Assert.False(File.Exists(Path.Combine(PathUtils.PluginExecuteRecordPath, "HrStatus.record")));
@@ -93,22 +102,12 @@ namespace Core.Tests
                     "<WarningInterval>3600</WarningInterval><Total>3</Total><Abnormal>2</Abnormal><AbnormalValue>-1</AbnormalValue>" +
                     "<CompareOperator>Gt</CompareOperator></WarningCondition></WarningConditions></WarningOption>";
                 WriteCustomDefinition(counter, warning);
-                var upload = new DataUploadService();
-                ResourceServiceProvider.Default.AddService(typeof(IDataUploadService), upload);
-                var dispatcher = new PluginDispatchServiceContainer();
-                upload.Start();
-                dispatcher.Start();
-                try
+                WithDispatcher(() =>
                 {
                     // The summary goes up after the tenth reading.
                     Assert.True(WaitFor(() => root.Requests("/api/upload/PerformCounter").Length == 1, 40));
                     Assert.Single(root.Requests("/api/upload/LockWaitTimeWarning"));
-                }
-                finally
-                {
-                    dispatcher.Stop();
-                    upload.Stop();
-                }
+                });
             }
         }
 
