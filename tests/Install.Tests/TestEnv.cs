@@ -62,7 +62,14 @@ namespace Install.Tests
             {
                 WaitFor(() =>
                 {
-                    if (sc.Status == ServiceControllerStatus.Running) sc.Stop();
+                    try
+                    {
+                        if (sc.Status == ServiceControllerStatus.Running) sc.Stop();
+                    }
+                    // It may have stopped between the check and the stop.
+                    catch (InvalidOperationException)
+                    {
+                    }
                     return sc.Status == ServiceControllerStatus.Stopped;
                 }, 30);
             }
