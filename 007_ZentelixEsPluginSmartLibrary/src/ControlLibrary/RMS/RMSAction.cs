@@ -41,9 +41,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
                         {
                             new RedfishHelper().DellDevices(Partinfo);
                             da.InsertData(Partinfo);
-                            // infos is a plain List filled from parallel iterations, so the order
+                            // infos is filled under a lock from parallel iterations, so the order
                             // of results does not follow the device order.
-                            infos.Add(Partinfo);
+                            lock (infos) infos.Add(Partinfo);
                         }
                     }
                     catch (Exception ex)
@@ -93,7 +93,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
                             // values filled in by HpDevices.
                             new RedfishHelper().HpDevices(Partinfo);
                             da.InsertData(Partinfo);
-                            infos.Add(Partinfo);
+                            lock (infos) infos.Add(Partinfo);
                         }
                     }
                     catch (Exception ex)
@@ -140,7 +140,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.RMS
                             // Unlike the Dell and HP paths, results here are only returned and
                             // never passed to InsertData.
                             new RedfishHelper().LenovoDevices(Partinfo);
-                            infos.Add(Partinfo);
+                            lock (infos) infos.Add(Partinfo);
                         }
                     }
                     catch (Exception ex)
