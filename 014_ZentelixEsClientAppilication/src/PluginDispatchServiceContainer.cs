@@ -77,7 +77,10 @@ namespace Zentelix.EsClient.Appilication
                 foreach (var timer in _timers.Values)
                     timer.Dispose();
                 _timers.Clear();
-                foreach (var typeKey in new List<string>(_plugins.Keys))
+                List<string> typeKeys;
+                lock (_plugins)
+                    typeKeys = new List<string>(_plugins.Keys);
+                foreach (var typeKey in typeKeys)
                     ReleasePlugin(typeKey);
                 _configs.Clear();
                 IsStarted = false;
