@@ -31,7 +31,8 @@ namespace Common.Tests
         {
             var plugin = new ProcessorTimeWarningPlugin();
             // Warning (checked first) never passes; Error passes on every sample, 3 of 3 needed.
-            var option = Option(Condition("Error", "Gt", -1, total: 3, abnormal: 2), Condition("Warning", "Gt", 1000, total: 3, abnormal: 2));
+            // Mono's processor counter stays at or below 100 but can read far below 0 between close samples.
+            var option = Option(Condition("Error", "Lt", 1000, total: 3, abnormal: 2), Condition("Warning", "Gt", 1000, total: 3, abnormal: 2));
 
             Assert.False(Plugins.Run(plugin, option).NeedUpload);
             Assert.False(Plugins.Run(plugin, option).NeedUpload);
