@@ -126,17 +126,17 @@ namespace Zentelix.EsClient.Management
         private bool CheckProxy()
         {
             EsClientConfig _checkEsClientConfig = EsClientConfigUtils.ReadEsClientConfig();
-            if (!string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyType) && this._esClientConfig.ProxyType.Equals(_checkEsClientConfig.ProxyType))
+            if (this._esClientConfig != null && !string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyType) && string.Equals(this._esClientConfig.ProxyType, _checkEsClientConfig.ProxyType))
             {
-                if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyAddress) || this._esClientConfig.ProxyAddress.Equals(_checkEsClientConfig.ProxyAddress))
+                if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyAddress) || string.Equals(this._esClientConfig.ProxyAddress, _checkEsClientConfig.ProxyAddress))
                 {
-                    if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyDomain) || this._esClientConfig.ProxyDomain.Equals(_checkEsClientConfig.ProxyDomain))
+                    if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyDomain) || string.Equals(this._esClientConfig.ProxyDomain, _checkEsClientConfig.ProxyDomain))
                     {
-                        if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyPort) || this._esClientConfig.ProxyPort.Equals(_checkEsClientConfig.ProxyPort))
+                        if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyPort) || string.Equals(this._esClientConfig.ProxyPort, _checkEsClientConfig.ProxyPort))
                         {
-                            if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyUser) || this._esClientConfig.ProxyUser.Equals(_checkEsClientConfig.ProxyUser))
+                            if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyUser) || string.Equals(this._esClientConfig.ProxyUser, _checkEsClientConfig.ProxyUser))
                             {
-                                if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyPwd) || this._esClientConfig.ProxyPwd.Equals(_checkEsClientConfig.ProxyPwd))
+                                if (string.IsNullOrWhiteSpace(_checkEsClientConfig.ProxyPwd) || string.Equals(this._esClientConfig.ProxyPwd, _checkEsClientConfig.ProxyPwd))
                                 {
                                     return true;
                                 }
@@ -281,11 +281,16 @@ namespace Zentelix.EsClient.Management
                 if (esresult != null)
                 {
                     var res = ((EsResult)esresult).StatusCode;
+                    if (res != EsResultStatus.Success)
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception ee)
             {
                 FileLog.LogException(LogFileName, "激活" + Zentelix.EsClient.Management.Properties.Resources.lanFail, ee);
+                return false;
             }
             return true;
         }
