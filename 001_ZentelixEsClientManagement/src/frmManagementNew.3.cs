@@ -237,12 +237,12 @@ namespace Zentelix.EsClient.Management
                 operationDic.Remove("NewSettingCenterAddress");
                 operationDic.Remove("OriSettingCenterAddress");
             }
-            else if (!oriSettingCenter.SettingCenterAddress.Equals(newSettingCenter.SettingCenterAddress))
+            else if (!string.Equals(oriSettingCenter.SettingCenterAddress, newSettingCenter.SettingCenterAddress))
             {
                 operationDic["OriSettingCenterAddress"] = oriSettingCenter.SettingCenterAddress;
-                operationDic["OriSettingCenterAddress"] = oriSettingCenter.IsSettingCenter ? "True" : "False";
+                operationDic["OriIsSettingCenter"] = oriSettingCenter.IsSettingCenter ? "True" : "False";
                 operationDic["NewSettingCenterAddress"] = newSettingCenter.SettingCenterAddress;
-                operationDic["OriSettingCenterAddress"] = newSettingCenter.IsSettingCenter ? "True" : "False";
+                operationDic["NewIsSettingCenter"] = newSettingCenter.IsSettingCenter ? "True" : "False";
                 RecordLogWriteHelper.AddOperationLog(JsonUtils.SerializeObject(operationDic)
                                                         , "Change SettingCenter"
                                                         , "EsClientSettingCenterChanged"
@@ -250,9 +250,9 @@ namespace Zentelix.EsClient.Management
                                                         , UserId
                                                         , true);
                 operationDic.Remove("OriSettingCenterAddress");
-                operationDic.Remove("OriSettingCenterAddress");
+                operationDic.Remove("OriIsSettingCenter");
                 operationDic.Remove("NewSettingCenterAddress");
-                operationDic.Remove("OriSettingCenterAddress");
+                operationDic.Remove("NewIsSettingCenter");
             }
         }
 
