@@ -217,7 +217,7 @@ namespace Zentelix.EsClient.Management
             // membership counts, so role order does not matter.
             foreach (var item in oriItem.Where(a => newItem.Exists(t => a.ProductCode.Contains(t.ProductCode))).ToList())
             {
-                CurrentProduct cp = newItem.Find(a => a.ProductCode.Contains(item.ProductCode));
+                CurrentProduct cp = newItem.Find(a => item.ProductCode.Contains(a.ProductCode));
                 // A role that is saved but no longer checked means unsaved changes.
                 List<string> list1 = item.ServerRoles.Where(a => !cp.ServerRoles.Contains(a)).ToList();
                 if (list1 != null && list1.Count > 0)
