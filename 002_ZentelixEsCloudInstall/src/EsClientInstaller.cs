@@ -56,9 +56,12 @@ namespace Zentelix.EsCloud.Install
                 // Parent of the version folder, which is the EsClient folder, so it can be
                 // compared with esInstallSubPath.
                 var currentInstallPhysicalPath = currentEsAppliationPathInfo.Parent.FullName;
-                // Ordinal, case-sensitive compare: a path that differs only in letter case or a
-                // trailing separator counts as a different path.
-                var isSamePath = string.Equals(esInstallSubPath, currentInstallPhysicalPath);
+                // Full paths without trailing separators, compared ignoring letter case, so the
+                // same folder written differently counts as the same path.
+                var isSamePath = string.Equals(
+                    Path.GetFullPath(esInstallSubPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar),
+                    Path.GetFullPath(currentInstallPhysicalPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar),
+                    StringComparison.OrdinalIgnoreCase);
 
                 // ForceInstall skips the completeness check, and a failed check also falls through
                 // to a full reinstall.
