@@ -279,7 +279,6 @@ namespace Zentelix.EsCloud.Install
                 using (AssemblyInstaller installer = new AssemblyInstaller(path, parameters))
                 {
                     installer.Uninstall(savedState);
-                    installer.Commit(savedState);
                 }
             }
             catch (Exception ex)
