@@ -184,10 +184,12 @@ namespace Zentelix.EsPlugin.Common
                             else
                             {
                                 HttpWebRequest webRequest_file = (HttpWebRequest)WebRequest.Create(resourceUri);
-                                HttpWebResponse webResponse = (HttpWebResponse)webRequest_file.GetResponse();
-                                string fname = webResponse.Headers["Content-Disposition"];
-                                string realfilename = Path.GetFileName(fname.Split('=')[1].ToString().Replace("\"", ""));
-                                localPath = Path.Combine(PathUtils.ERPPatchDownloadPatch, realfilename);
+                                using (HttpWebResponse webResponse = (HttpWebResponse)webRequest_file.GetResponse())
+                                {
+                                    string fname = webResponse.Headers["Content-Disposition"];
+                                    string realfilename = Path.GetFileName(fname.Split('=')[1].ToString().Replace("\"", ""));
+                                    localPath = Path.Combine(PathUtils.ERPPatchDownloadPatch, realfilename);
+                                }
                             }
 
                             string downloadKey = "";
