@@ -25,11 +25,12 @@ namespace Zentelix.EsPlugin.Common
                 foreach (FileInfo fi in toDoFileInfos)
                 {
                     ErpPatchInstllInfo info = ReadErpPatchInstllInfo(fi.FullName);
-                    if (info != null)
+                    long parsedQueueId;
+                    if (info != null && long.TryParse(info.QueueId, out parsedQueueId))
                     {
                         ERPPatchQueueProgress progress = new ERPPatchQueueProgress()
                         {
-                            queueId = long.Parse(info.QueueId),
+                            queueId = parsedQueueId,
                             processType = info.InstallResult,
                             processTime = info.InstallTime,
                             serverName = PluginExecuteContext.ServerName,
