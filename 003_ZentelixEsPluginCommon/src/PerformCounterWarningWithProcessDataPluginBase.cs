@@ -15,10 +15,15 @@ namespace Zentelix.EsPlugin.Common
 
         private void CollectProcessValue(DateTime collectedTime)
         {
-            var processValues = GetProcessValues();
+            var processValues = GetProcessValues().ToList();
             foreach (var processValue in processValues)
             {
                 Append(processValue.Name, collectedTime, processValue.Value);
+            }
+            var currentNames = new HashSet<string>(processValues.Select(processValue => processValue.Name));
+            foreach (var staleName in _processData.Keys.Where(key => !currentNames.Contains(key)).ToList())
+            {
+                _processData.Remove(staleName);
             }
         }
 
