@@ -55,6 +55,20 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
         }
 
         /// <summary>
+        /// Makes a separate object holding the same values as the given one.
+        /// </summary>
+        private static AcronisInfoClass CopyInfo(AcronisInfoClass src)
+        {
+            AcronisInfoClass copy = new AcronisInfoClass();
+            foreach (var p in typeof(AcronisInfoClass).GetProperties())
+            {
+                if (p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
+                    p.SetValue(copy, p.GetValue(src, null), null);
+            }
+            return copy;
+        }
+
+        /// <summary>
         /// 取得Acronis備份相關資訊
         /// </summary>
         public List<AcronisInfoClass> GetInfo()
@@ -103,7 +117,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                     string line;
                     string contextLine = "MaintenanceExpiration:\"";
                     int line_num = 0;
-                    FileStream fs = new FileStream("C:/ProgramData/Acronis/AccountServer/Logs/account_server.log", FileMode.Open, FileAccess.Read, FileShare.Read);
+                    FileStream fs = new FileStream("C:/ProgramData/Acronis/AccountServer/Logs/account_server.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     StreamReader rd = new StreamReader(fs, System.Text.Encoding.Default);
                     // The whole log is scanned, so the last MaintenanceExpiration line in the file
                     // is kept; a value with a time part keeps only the date, e.g.
@@ -133,15 +147,15 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                         }
                     }
                     Console.WriteLine(line_num);
+                    rd.Dispose();
                     // The Unix epoch turned into local time, so stored second counts added to it
                     // give local times.
                     DateTime TimeRds = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
                     DateTime n = DateTime.Now;
                     n = n.AddMonths(-1);
                     // The window starts at local midnight one month back, given in seconds since
-                    // the epoch; the format string carries a literal AM marker for the
-                    // culture-dependent parse.
-                    long t1 = (long)(DateTime.Parse(n.ToString("yyyy/MM/dd 上午 00:00:00")) - TimeRds).TotalSeconds;
+                    // the epoch; the date part of that time is taken directly.
+                    long t1 = (long)(n.Date - TimeRds).TotalSeconds;
                     // Titles longer than two characters, other than Backing up, are the plan level
                     // activities; their task_id links the detail rows read below.
                     cmdType1.CommandText = "SELECT * FROM activities where (LENGTH(title)>2 and title!='Backing up')  AND run_mode!='' and started_at>=@start ORDER BY started_at ";
@@ -298,11 +312,15 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                             Partinfo.Source = dr_policy.GetString(dr_policy.GetOrdinal("source"));
                                             Partinfo.Destination = dr_policy.GetString(dr_policy.GetOrdinal("target"));
                                             Partinfo.RecordDateTime = DateTime.Now;
-                                            // The same Partinfo object is added and inserted for
-                                            // every matching plan row, so later changes also show
-                                            // in entries already in infos.
-                                            infos.Add(Partinfo);
-                                            da.InsertData(Partinfo);
+                                            // A copy of Partinfo is added and inserted for every
+                                            // matching plan row, so later changes do not show in
+                                            // entries already in infos.
+                                            AcronisInfoClass Entry = CopyInfo(Partinfo);
+                                            lock (infos)
+                                            {
+                                                infos.Add(Entry);
+                                            }
+                                            da.InsertData(Entry);
                                         }
                                     }
                                     dr_policy.Dispose();
