@@ -20,23 +20,21 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
         /// <returns></returns>
         public List<CobianInfoClass> GetInfo(string service)
         {
-            // Every device processed by the parallel loop adds to this list and sets the same
-            // fields, so results from different devices can interleave in it.
+            // The parallel loop adds a copy of each record it finds to this list.
             List<CobianInfoClass> infos = new List<CobianInfoClass>();
             DbActionControl da = new DbActionControl();
             try
             {
-                // When no Cobian device is registered, the Windows devices are used instead, so
-                // the log folder is read at least once per Windows device.
+                // When no Cobian device is registered, the Windows devices are used instead.
                 List<Row> devices = da.LoadDevices(Item.Cobian);
                 if (devices.Count == 0)
                 {
                     devices = da.LoadDevices(Item.Windows);
                 }
 
-                // Each device reads the same log folder under service; the device row itself is
-                // not used inside the loop body.
-                Parallel.ForEach(devices, device =>
+                // Every device would read the same log folder under service, so only the first
+                // device is processed; the device row itself is not used inside the loop body.
+                Parallel.ForEach(devices.Take(1), device =>
                 {
                     try
                     {
@@ -180,7 +178,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                                     info.SpendTime = "";
                                                     info.task = "";
                                                     info.Error = info.Error;
-                                                    infos.Add(info);
+                                                    infos.Add(CopyInfo(info));
                                                     da.InsertData(info);
                                                     info.Error = "";
                                                     info.PlanName = "";
@@ -188,7 +186,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                                 }
                                                 else if (String.Compare(errorTime.Substring(4, 10), info.StartTime.Substring(4, 10)) == 0)
                                                 {
-                                                    infos.Add(info);
+                                                    infos.Add(CopyInfo(info));
                                                     da.UpdateData(info);
                                                     info.Error = "";
                                                     check = 0;
@@ -340,7 +338,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                                         {
                                                             info.RecordDateTime = DateTime.Now;
                                                             info.task = info.task;
-                                                            infos.Add(info);
+                                                            infos.Add(CopyInfo(info));
                                                             da.InsertData(info);
                                                             info.PlanName = "";
                                                             info.Message = "";
@@ -380,8 +378,28 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                 throw;
             }
             // Records are inserted through da as they are found, and this returned list holds
-            // repeated references to the shared info objects.
+            // a copy of each record as it was at that moment.
             return infos;
+        }
+
+        private static CobianInfoClass CopyInfo(CobianInfoClass src)
+        {
+            return new CobianInfoClass
+            {
+                Date = src.Date,
+                PlanName = src.PlanName,
+                PlanName1 = src.PlanName1,
+                StartTime = src.StartTime,
+                FinishTime = src.FinishTime,
+                Error = src.Error,
+                Status = src.Status,
+                RecordDateTime = src.RecordDateTime,
+                Message = src.Message,
+                Source = src.Source,
+                Destination = src.Destination,
+                SpendTime = src.SpendTime,
+                task = src.task
+            };
         }
     }
 }
