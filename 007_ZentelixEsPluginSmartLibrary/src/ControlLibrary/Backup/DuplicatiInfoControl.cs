@@ -29,6 +29,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
 
                 Parallel.ForEach(devices, device =>
                 {
+                    SQLiteConnection conn = null;
+                    SQLiteConnection conn3 = null;
                     try
                     {
                         string strCon = "";
@@ -36,7 +38,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
 
                         // logPath must end with a separator, because the database file name is
                         // appended directly to it.
-                        SQLiteConnection conn = new SQLiteConnection("Data Source =" + logPath + "Duplicati-server.sqlite");
+                        conn = new SQLiteConnection("Data Source =" + logPath + "Duplicati-server.sqlite");
                         conn.SetPassword("Duplicati_Key_42");
                         conn.Open();
                         SQLiteCommand command = conn.CreateCommand();
@@ -77,7 +79,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
 
                             // DBPath names each plan's own database, which holds that plan's
                             // LogData rows.
-                            SQLiteConnection conn3 = new SQLiteConnection("Data Source =" + strCon);
+                            conn3 = new SQLiteConnection("Data Source =" + strCon);
                             conn3.Open();
 
                             SQLiteCommand command3 = conn3.CreateCommand();
@@ -88,8 +90,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                             // are read.
                             long timeStamp = (long)(DateTime.Today - dtStart).TotalSeconds; // 相差秒数
                             command3.Parameters.AddWithValue("@Timestamp", (timeStamp - 259200));
-                            // Parameters accumulate on cmd for each plan, because the same command
+                            // Parameters are cleared on cmd for each plan, because the same command
                             // object is reused across plans.
+                            cmd.Parameters.Clear();
                             cmd.Parameters.AddWithValue("@Timestamp", (timeStamp - 259200));
 
                             SQLiteDataReader dr3 = command3.ExecuteReader();
@@ -97,9 +100,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                             while (dr3.Read())
                             {
                                 // Each Message is expected to contain a ParsedResult with
-                                // BeginTime and EndTime. A row without them throws, which ends
-                                // this device's processing.
+                                // BeginTime and EndTime. A row without a ParsedResult is skipped;
+                                // one without the times throws, which ends this device's processing.
                                 var result = dr3.GetString(dr3.GetOrdinal("Message")).Split(new[] { "},\"ParsedResult\":" }, StringSplitOptions.RemoveEmptyEntries);
+                                if (result.Length < 2) continue;
                                 var strResult = result[1].Split(new[] { "\"EndTime\":\"" }, StringSplitOptions.RemoveEmptyEntries);
                                 var timeEnd = strResult[1].Split('"');
                                 var strResult1 = result[1].Split(new[] { "\"BeginTime\":\"" }, StringSplitOptions.RemoveEmptyEntries);
@@ -140,12 +144,18 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                             sr.Close();
                             dr5.Close();
                             dr3.Close();
+                            conn3.Close();
 
                         }
                     }
                     catch (Exception ex)
                     {
                         da.ExceptionLog(ex);
+                    }
+                    finally
+                    {
+                        conn3?.Dispose();
+                        conn?.Dispose();
                     }
                 });
             }
