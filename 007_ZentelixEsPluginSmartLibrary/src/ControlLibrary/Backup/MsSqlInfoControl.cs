@@ -30,7 +30,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                         {
                             da.CheckData(ref info);
                             da.InsertData(info);
-                            infos.Add(info);
+                            lock (infos)
+                                infos.Add(info);
                         }
                     }
                     catch (Exception ex)
