@@ -57,8 +57,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                     }
                     if (path != "")
                     {
-                            FileStream fileStream = new FileStream(path + "\\logs\\0\\jobs.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                            StreamReader streamReader = new StreamReader(fileStream, Encoding.Default);
+                            using (FileStream fileStream = new FileStream(path + "\\logs\\0\\jobs.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                            using (StreamReader streamReader = new StreamReader(fileStream, Encoding.Default))
                             while ((line = streamReader.ReadLine()) != null)
                         {
                             int tempPosition = 0;//開始位置
@@ -104,8 +104,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                             }
 
                         }
-                            FileStream fileStream1 = new FileStream(path + "\\logs\\0\\events.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                            StreamReader streamReader1 = new StreamReader(fileStream1, Encoding.Default);
+                            using (FileStream fileStream1 = new FileStream(path + "\\logs\\0\\events.log", FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                            using (StreamReader streamReader1 = new StreamReader(fileStream1, Encoding.Default))
                             while ((ERROR = streamReader1.ReadLine()) != null)
                         {
                             int tempPosition = 0;//開始位置
@@ -116,10 +116,14 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                 string[] errorTime = ERROR.Split(new string[] { "[ERROR]" }, StringSplitOptions.RemoveEmptyEntries);
                                 string[] errorTimes = errorTime[0].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                                 string[] errors = ERROR.Split(new string[] { "[Events]" }, StringSplitOptions.RemoveEmptyEntries);
+                                if (errors.Length < 2) continue;
                                 string[] errorss = errors[1].Split(new string[] { "title='" }, StringSplitOptions.RemoveEmptyEntries);
+                                if (errorss.Length < 2) continue;
                                 string[] errorsss = errorss[1].Split(new string[] { "title='" }, StringSplitOptions.RemoveEmptyEntries);
                                 string[] error = errorsss[0].Split(new string[] { "'," }, StringSplitOptions.RemoveEmptyEntries);
+                                if (error.Length < 2) continue;
                                 string[] errors1 = error[1].Split(new string[] { "description='" }, StringSplitOptions.RemoveEmptyEntries);
+                                if (errors1.Length < 2) continue;
                                 string[] errors2 = errors1[1].Split(new string[] { ". " }, StringSplitOptions.RemoveEmptyEntries);
                                 score.ErrorTime1 = DateTime.Parse(errorTimes[0]);
                                 score.Status1 = "Error";
@@ -134,6 +138,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                         }
 
 
+                        lock (infos)
+                        {
+                            infos.Add(info);
+                        }
                     }
                 }
                 catch (System.Exception ex)
