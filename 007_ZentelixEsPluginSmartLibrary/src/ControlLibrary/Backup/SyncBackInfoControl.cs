@@ -65,6 +65,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                         {
                                             // A new profile resets both counters, so the size,
                                             // result and message steps can run again for it.
+                                            info = new SyncBackInfoClass();
                                             last_Position = 0;
                                             success_Position = 0;
                                             info.PlanName = CommonSplit("</font>", line, '>');
@@ -224,7 +225,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                         // A record is written each time a destination line is
                                         // found, so the destination is taken as the last field of
                                         // a profile.
-                                        infos.Add(info);
+                                        lock (infos)
+                                        {
+                                            infos.Add(info);
+                                        }
                                         da.InsertData(info);
                                     }
                                 }
@@ -250,12 +254,12 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
 
         public static void SortAsFileName(ref FileInfo[] arrFi)
         {
-            // Names are compared by their first run of digits, in descending order; a name without
-            // digits makes int.Parse throw.
+            // Names are compared by the page number after "_Log_Page", in descending order; a name
+            // without it makes int.Parse throw.
             Array.Sort(arrFi, delegate (FileInfo x1, FileInfo x2)
             {
-                return int.Parse(System.Text.RegularExpressions.Regex.Match(x2.Name, @"\d+").Value).CompareTo
-                    (int.Parse(System.Text.RegularExpressions.Regex.Match(x1.Name, @"\d+").Value));
+                return int.Parse(System.Text.RegularExpressions.Regex.Match(x2.Name, @"(?<=_Log_Page)\d+", System.Text.RegularExpressions.RegexOptions.RightToLeft).Value).CompareTo
+                    (int.Parse(System.Text.RegularExpressions.Regex.Match(x1.Name, @"(?<=_Log_Page)\d+", System.Text.RegularExpressions.RegexOptions.RightToLeft).Value));
             });
         }
 
