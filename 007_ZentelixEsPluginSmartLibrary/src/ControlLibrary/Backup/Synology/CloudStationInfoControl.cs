@@ -39,7 +39,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup.Synology
                 // Each iteration opens its own connections to sys.sqlite and history.sqlite, so no
                 // connection is shared between threads. logpath is joined as is, so it must end
                 // with a path separator.
-                Parallel.ForEach(devices, device =>
+                Parallel.ForEach(devices.GetRange(0, Math.Min(1, devices.Count)), device =>
                 {
                     try
                     {
