@@ -59,8 +59,12 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup.Synology
                                             info.Status = "成功";
                                         }
                                         info.EndTime = end;
-                                        infos.Add(info);
+                                        lock (infos)
+                                        {
+                                            infos.Add(info);
+                                        }
                                         da.InsertData(info);
+                                        info = new DataReplicatorInfoClass();
                                         info.StartTime = "";
                                         info.Status = "";
                                         info.Message = "";
