@@ -34,7 +34,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                         {
                             SummaryInfo(ref info);
                             da.InsertData(info);
-                            infos.Add(info);
+                            lock (infos)
+                            {
+                                infos.Add(info);
+                            }
                         }
                     }
                     catch (Exception ex)
