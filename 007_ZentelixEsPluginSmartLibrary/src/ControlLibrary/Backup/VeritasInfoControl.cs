@@ -40,7 +40,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
 
                         foreach (FileInfo names in fileList)
                         {
-                            FileStream iff = new FileStream(Folder + names.ToString(), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                            FileStream iff = new FileStream(names.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                             StreamReader ifff = new StreamReader(iff, Encoding.Default);
 
                             while ((line = ifff.ReadLine()) != null)
@@ -91,11 +91,18 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                     }
 
                                 }
-                                if (line.Contains("工作完成狀態:") && !info.PlanName.Contains("測試"))
+                                if (line.Contains("工作完成狀態:"))
                                 {
-                                        info.Status = CommonSplit("工作完成狀態: ", line);
-                                        infos.Add(info);
-                                        da.InsertData(info);
+                                        if (!info.PlanName.Contains("測試"))
+                                        {
+                                            info.Status = CommonSplit("工作完成狀態: ", line);
+                                            lock (infos)
+                                            {
+                                                infos.Add(info);
+                                            }
+                                            da.InsertData(info);
+                                        }
+                                        info = new VeritasInfoClass();
 
                                         rows = 0; j = 0;
                                         info.SpendTime = "";
