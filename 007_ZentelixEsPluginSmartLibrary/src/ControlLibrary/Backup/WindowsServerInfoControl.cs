@@ -20,6 +20,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                 Parallel.ForEach(devices, (device) => 
                 {
                     var info = new WindowsServerInfoClass();
+                    var deviceTargets = new List<WindowsServerInfoClass>();
                     try
                     {
                         System.Diagnostics.EventLog eventLog = new System.Diagnostics.EventLog("Application");
@@ -41,12 +42,16 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                 info.IP = ip.ToString();
                                 info.Computer = System.Environment.MachineName;
 
-                                targets.Add(info);
+                                deviceTargets.Add(info);
                             }
 
-                            da.InsertData(targets);
-
                     }
+
+                        da.InsertData(deviceTargets);
+                        lock (targets)
+                        {
+                            targets.AddRange(deviceTargets);
+                        }
                 }
                 catch (Exception ex)
                     {
