@@ -141,10 +141,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 
                             }
 
-                            // TimeSpan.Minutes is only the minutes part (0 to 59), not the total,
-                            // so a gap of 1 hour 5 minutes reads as 5 here.
+                            // TimeSpan.TotalMinutes is the whole gap, so a gap of 1 hour 5 minutes
+                            // reads as 65 here.
                             TimeSpan ss = new TimeSpan(DateTime.Now.Ticks - info.AlarmEndTime.Ticks);
-                            if (ss.Minutes <= setting.AlarmCycle && info.AlarmCount > 0)
+                            if (ss.TotalMinutes <= setting.AlarmCycle && info.AlarmCount > 0)
                             {
 
                                 TimeSpan ss2 = new TimeSpan(DateTime.Now.Ticks - info.AlarmStartTime.Ticks);
@@ -186,8 +186,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             }
                             else
                             {
-                                // The newest failing reading lies more than AlarmCycle minutes (by
-                                // the minutes part) in the past, or nothing matched, so no alarm
+                                // The newest failing reading lies more than AlarmCycle minutes (in
+                                // total minutes) in the past, or nothing matched, so no alarm
                                 // is raised.
                                 info.AlarmCount = 0;
                             }
@@ -585,7 +585,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             }
 
                             TimeSpan ss = new TimeSpan(DateTime.Now.Ticks - info.AlarmEndTime.Ticks);
-                            if (ss.Minutes <= setting.AlarmCycle && info.AlarmCount > 0)
+                            if (ss.TotalMinutes <= setting.AlarmCycle && info.AlarmCount > 0)
                             {
 
                                 TimeSpan ss2 = new TimeSpan(DateTime.Now.Ticks - info.AlarmStartTime.Ticks);
