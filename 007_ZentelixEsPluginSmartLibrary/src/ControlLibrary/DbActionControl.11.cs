@@ -316,14 +316,14 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 //狀態健康度
                                 if (alarmItem == AlarmInfoClass.Item.HealthStatusWarning)
                                 {
-                                    // These counts are not filtered by DeviceID, so records from
-                                    // every device fall into the range.
-                                    sql = "SELECT COUNT(*) FROM iDRACHostInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                    // These counts are filtered by DeviceID, so only records from
+                                    // this device fall into the range.
+                                    sql = "SELECT COUNT(*) FROM iDRACHostInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 }
                                 //硬碟狀態告警
                                 if (alarmItem == AlarmInfoClass.Item.HealthStorageWarning)
                                 {
-                                    sql = "SELECT COUNT(*) FROM iDRACStorageInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                    sql = "SELECT COUNT(*) FROM iDRACStorageInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 }
                                 if (!string.IsNullOrEmpty(sql))
                                 {
@@ -335,7 +335,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                     var S1 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit).ToString("yyyy-MM-dd HH:mm:ss");
                                     var S2 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit * (setting.AlarmCycle / setting.AlarmUnit))
                                         .AddSeconds(5).ToString("yyyy-MM-dd HH:mm:ss");
-                                    var sqlCount = conn.Query<int>(sql, new { S1 = S1, S2 = S2 }).FirstOrDefault();
+                                    var sqlCount = conn.Query<int>(sql, new { S1 = S1, S2 = S2, DeviceID = setting.DeviceID }).FirstOrDefault();
 
                                     // When the start and end times are equal, the count and start
                                     // are left as computed above.
