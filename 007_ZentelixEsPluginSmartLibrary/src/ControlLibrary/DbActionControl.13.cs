@@ -290,7 +290,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                         // carriage return.
                         string strSQL = @"INSERT INTO CobianInfo(PlanName, Error, Message,Status,SpendTime,RecordDateTime,Destination,StartTime,FinishTime,Task,Source)
                                         SELECT @PlanName, @Error, @Message,@Status,@SpendTime,@RecordDateTime,@Destination,@StartTime,@FinishTime,@Task,@Source
-                                        WHERE NOT EXISTS(SELECT Error FROM CobianInfo WHERE (PlanName=@PlanName) AND (Message = @Message)  AND (StartTime=@StartTime)AND (Error like substr(@Error,0,instr(@Error,'\r')) || '%'))";
+                                        WHERE NOT EXISTS(SELECT Error FROM CobianInfo WHERE (PlanName=@PlanName) AND (Message = @Message)  AND (StartTime=@StartTime)AND (Error like substr(@Error,0,instr(@Error,char(13))) || '%'))";
 
                         conn.Execute(strSQL, info, transaction: trans);
                         // Rows with neither start time nor plan name are removed after every
