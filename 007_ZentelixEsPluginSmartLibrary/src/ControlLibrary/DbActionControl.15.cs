@@ -96,9 +96,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             }
 
                             var timeTest = new TimeSpan(DateTime.Now.Ticks - result.AlarmEndTime.Ticks);
-                            // TimeSpan.Minutes is only the minutes component (0 to 59), not the
-                            // total span, so a gap of 1 hour 5 minutes reads as 5.
-                            if (timeTest.Minutes <= setting.AlarmCycle && result.AlarmCount > 0)
+                            // TimeSpan.TotalMinutes is the whole span in minutes, so a gap of
+                            // 1 hour 5 minutes reads as 65.
+                            if (timeTest.TotalMinutes <= setting.AlarmCycle && result.AlarmCount > 0)
                             {
                                 TimeSpan counttimeTest = new TimeSpan(DateTime.Now.Ticks - result.AlarmStartTime.Ticks);
                                 int AlarmUnit = setting.AlarmUnit;
