@@ -164,7 +164,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 // runs.
                                 sql = @"SELECT ((@AlarmCycle / @AlarmUnit)) AS AlarmCount,EventMatches AS AlarmValue,datetime(EventDateTime, cast((0 - (@AlarmUnit / 60.0)) as string)||' hours') AS AlarmStartTime,datetime(EventDateTime,'+0 hours') AS AlarmEndTime,IpAddress AS AlarmName
                                                 FROM [WindowsEvent]
-                                                WHERE EventTarget = 'Security_WindowsLogin' AND EventDateTime >= datetime(@AlarmTime, cast((0 - (@AlarmUnit / 60.0)) as string)||' hours') AND EventDateTime <= @AlarmTime AND EventMatches >= @AlarmLimit
+                                                WHERE DeviceID = @DeviceID AND EventTarget = 'Security_WindowsLogin' AND EventDateTime >= datetime(@AlarmTime, cast((0 - (@AlarmUnit / 60.0)) as string)||' hours') AND EventDateTime <= @AlarmTime AND EventMatches >= @AlarmLimit
 	                                                AND datetime(@AlarmTime, cast((0 - (@AlarmCycle / 60.0)) as string)||' hours') >=(SELECT IFNULL((SELECT RecordTime FROM AlarmRecords WHERE AlarmNo=15 AND DeviceNo=10 AND DeviceID = @DeviceID ORDER BY RecordTime Desc LIMIT 1), datetime(@AlarmTime, cast((0 - (@AlarmCycle / 60.0)) as string)||' hours')))
                                                 ORDER BY EventDateTime LIMIT 1;";
                             }
@@ -189,6 +189,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 	                                                ,MAX(RecordDateTime) AlarmEndTime
                                                 FROM [HardwareInfo]
                                                 WHERE AntivirusRunStatus = 'False'
+	                                                AND DeviceID = @DeviceID
 	                                                AND RecordDateTime >= @RecordTime
 	                                                AND @AlarmTime >= (
 		                                                SELECT IFNULL((
@@ -209,6 +210,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 	                                                ,MAX(RecordDateTime) AlarmEndTime
                                                 FROM [HardwareInfo]
                                                 WHERE AntivirusUpdateStatus = 'False'
+	                                                AND DeviceID = @DeviceID
 	                                                AND RecordDateTime >= @RecordTime
 	                                                AND @AlarmTime >= (
 		                                                SELECT IFNULL((
@@ -363,10 +365,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 
                             // 檢查 件數是否異常, 為了解決斷線後恢復 Windows Info 會重覆告警的問題
                             TimeSpan alarmDiffSpan = new TimeSpan(DateTime.Now.Ticks - dataOutput.AlarmEndTime.Ticks);
-                            // TimeSpan.Minutes is only the minutes part (0-59), not the total
-                            // minutes. So an end time 1 hour 5 minutes old reads as 5 and still
-                            // passes this check.
-                            if (alarmDiffSpan.Minutes <= setting.AlarmCycle && dataOutput.AlarmCount > 0)
+                            // TotalMinutes covers the whole span. So an end time 1 hour 5 minutes
+                            // old reads as 65 and fails this check for shorter cycles.
+                            if (alarmDiffSpan.TotalMinutes <= setting.AlarmCycle && dataOutput.AlarmCount > 0)
                             {
                                 //檢查 告警起迄是否在同一分鐘
                                 var fromStartToEndDiffSpan = new TimeSpan(DateTime.Now.Ticks - dataOutput.AlarmStartTime.Ticks);
@@ -379,10 +380,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 //Windows info 件數 > 0 時才告警
                                 if (alarmItem != Item.RemovedWarning)
                                 {
-                                    sql = "SELECT COUNT(*) FROM WindowsInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                    sql = "SELECT COUNT(*) FROM WindowsInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                     if (alarmItem == Item.SecurityWarning)
                                     {
-                                        sql = "SELECT COUNT(*) FROM WindowsEvent WHERE EventTarget = 'Security_WindowsLogin' AND EventDateTime >= @S1 AND EventDateTime <= @S2;";
+                                        sql = "SELECT COUNT(*) FROM WindowsEvent WHERE DeviceID = @DeviceID AND EventTarget = 'Security_WindowsLogin' AND EventDateTime >= @S1 AND EventDateTime <= @S2;";
                                     }
                                     if (alarmItem == Item.BackupFailureWarning)
                                     {
@@ -393,7 +394,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 }
                                 else
                                 {
-                                    sql = "SELECT COUNT(*) FROM HardwareInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                    sql = "SELECT COUNT(*) FROM HardwareInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 }
 
                                 // Data must exist between one and three units after the alarm
@@ -402,6 +403,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 // after a disconnect from raising a repeated alarm.
                                 var count = conn.Query<int>(sql, new
                                 {
+                                    DeviceID = setting.DeviceID,
                                     S1 = (dataOutput.AlarmStartTime.AddMinutes(setting.AlarmUnit)).ToString("yyyy-MM-dd HH:mm:ss"),
                                     S2 = (dataOutput.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)).ToString("yyyy-MM-dd HH:mm:ss"),
                                 }).FirstOrDefault();
