@@ -179,11 +179,11 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             if (elapsedTime.Seconds < 59 && elapsedTime.Minutes <= alarmUnit)
                                 alarmUnit = 0;
 
-                            query = "SELECT COUNT(*) FROM LinuxInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
-                            // Counts readings of any device between AlarmUnit and three times
+                            query = "SELECT COUNT(*) FROM LinuxInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                            // Counts readings of this device between AlarmUnit and three times
                             // AlarmUnit after the alarm start. With a unit of 5 and a start at
                             // 10:00, that is 10:05 to 10:15.
-                            var checkOK = cnn.Query<int>(query, new { S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
+                            var checkOK = cnn.Query<int>(query, new { DeviceID = setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
 
                             // A single matching reading (start equal to end) skips the
                             // confirmation check.
@@ -228,6 +228,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
         /// </summary>
         public void InsertData(MacInfoClass info)
         {
+            lock (syncer)
+            {
             using (SQLiteConnection cnn = new SQLiteConnection(_conn))
             {
                 try
@@ -243,9 +245,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                     cnn.Execute(deleteSql, null, tran);
 
                     var query = @"Insert Into MacInfo(InfoID, DeviceID, SnmpServiceIP, SnmpServicePort, SnmpCommunityName, CpuUsage, HddUsage, HddFreeSpace, HddSize, RamUsage, RamFreeSpace, RamSize, FlowReceived, FlowSent, FlowAverage, FlowUsage, RecordDateTime)  Values(@InfoID, @DeviceID, @SnmpServiceIP, @SnmpServicePort, @SnmpCommunityName, @CpuUsage, @HddUsage, @HddFreeSpace, @HddSize, @RamUsage, @RamFreeSpace, @RamSize, @FlowReceived, @FlowSent, @FlowAverage, @FlowUsage, @RecordDateTime);";
-                    // Unlike the Linux insert, the lock here covers each statement separately. The
-                    // purge runs unlocked, and the transaction still makes all rows commit
-                    // together.
+                    // As in the Linux insert, the outer lock covers the purge and every insert, and
+                    // the transaction still makes all rows commit together.
                     lock (syncer)
                     {
                         cnn.Execute(query, info, tran);
@@ -276,6 +277,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                 {
                     throw ex;
                 }
+            }
             }
         }
     }
