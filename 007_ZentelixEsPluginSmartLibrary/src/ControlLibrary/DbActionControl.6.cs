@@ -115,12 +115,11 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 
                             #region 進行收斂計算
 
-                            // TimeSpan.Minutes is only the minutes component (0-59), not total
-                            // minutes, so a gap of 1 h 5 min reads as 5 here and still passes the
-                            // AlarmCycle test.
+                            // TimeSpan.TotalMinutes counts the whole gap, so a gap of 1 h 5 min
+                            // reads as 65 here and fails the AlarmCycle test.
                             var FinalCycle = new TimeSpan(DateTime.Now.Ticks - output.AlarmEndTime.Ticks);
 
-                            if (FinalCycle.Minutes <= setting.AlarmCycle && output.AlarmCount > 0)
+                            if (FinalCycle.TotalMinutes <= setting.AlarmCycle && output.AlarmCount > 0)
                             {
                                 TimeSpan currentace = new TimeSpan(DateTime.Now.Ticks - output.AlarmStartTime.Ticks);
 
