@@ -178,12 +178,12 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 output.AlarmLimit = (decimal)condition.AbnormalValue;
                             }
 
-                            // TimeSpan.Minutes is the 0–59 minute component, not the total. A gap
-                            // of 1 h 05 min reads as 5.
+                            // TimeSpan.TotalMinutes is the whole gap in minutes. A gap of 1 h 05
+                            // min reads as 65.
                             var TimeDelay = new TimeSpan(DateTime.Now.Ticks - output.AlarmEndTime.Ticks);
 
                             // 若告警結束時限在告警週期內，則告警有效
-                            if (TimeDelay.Minutes <= setting.AlarmCycle && output.AlarmCount > 0)
+                            if (TimeDelay.TotalMinutes <= setting.AlarmCycle && output.AlarmCount > 0)
                             {
                                 var TimeDiff = new TimeSpan(DateTime.Now.Ticks - output.AlarmStartTime.Ticks);
                                 int Delay = setting.AlarmUnit;
@@ -193,11 +193,11 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                     Delay = 0;
 
                                 // Counts readings between start+Delay and start+3×AlarmUnit. The
-                                // query has no DeviceID filter, so rows from every device count.
+                                // query counts only rows of this device.
                                 // With AlarmUnit 5 and Delay 5, the range is start+5 to start+15
                                 // minutes.
-                                sql = "SELECT COUNT(*) FROM RaidInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
-                                var count = conn.Query<int>(sql, new { S1 = output.AlarmStartTime.AddMinutes(Delay), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
+                                sql = "SELECT COUNT(*) FROM RaidInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                var count = conn.Query<int>(sql, new { setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(Delay), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
                                 // A single matching reading (start equals end) skips confirmation
                                 // and the alarm stands.
                                 if (output.AlarmStartTime != output.AlarmEndTime)
@@ -353,11 +353,11 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 output.AlarmLimit = (decimal)condition.AbnormalValue;
                             }
 
-                            // Minutes is the minute component of the gap, not the total.
+                            // TotalMinutes is the whole gap in minutes.
                             var TimeDelay = new TimeSpan(DateTime.Now.Ticks - output.AlarmEndTime.Ticks);
 
                             // 若告警結束時限在告警週期內，則告警有效
-                            if (TimeDelay.Minutes <= setting.AlarmCycle && output.AlarmCount > 0)
+                            if (TimeDelay.TotalMinutes <= setting.AlarmCycle && output.AlarmCount > 0)
                             {
                                 var TimeDiff = new TimeSpan(DateTime.Now.Ticks - output.AlarmStartTime.Ticks);
                                 int Delay = setting.AlarmUnit;
@@ -366,9 +366,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 if (TimeDiff.Seconds < 59 && TimeDiff.Minutes <= Delay)
                                     Delay = 0;
 
-                                // Counts NasInfo readings of any device in the confirmation range.
-                                sql = "SELECT COUNT(*) FROM NasInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
-                                var count = conn.Query<int>(sql, new { S1 = output.AlarmStartTime.AddMinutes(Delay), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
+                                // Counts this device's NasInfo readings in the confirmation range.
+                                sql = "SELECT COUNT(*) FROM NasInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                var count = conn.Query<int>(sql, new { setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(Delay), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
                                 // A single matching reading keeps the alarm without confirmation.
                                 if (output.AlarmStartTime != output.AlarmEndTime)
                                 {
