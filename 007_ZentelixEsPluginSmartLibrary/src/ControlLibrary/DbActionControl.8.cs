@@ -96,20 +96,20 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 result.AlarmLevel = condition.WarningLevel;
                                 result.AlarmLimit = (decimal)condition.AbnormalValue;
                             }
-                            // This is the time since the last matching reading. Only its Minutes
-                            // component is compared with the cycle.
+                            // This is the time since the last matching reading. Its total
+                            // minutes are compared with the cycle.
                             var checkupsPeriod = new TimeSpan(DateTime.Now.Ticks - result.AlarmEndTime.Ticks);
-                            if (checkupsPeriod.Minutes <= setting.AlarmCycle && result.AlarmCount > 0)
+                            if (checkupsPeriod.TotalMinutes <= setting.AlarmCycle && result.AlarmCount > 0)
                             {
                                 TimeSpan period = new TimeSpan(DateTime.Now.Ticks - result.AlarmStartTime.Ticks);
                                 int alarmUnit = setting.AlarmUnit;
                                 if (period.Seconds < 59 && !(period.Minutes > alarmUnit))
                                     alarmUnit = 0;
-                                sql = $@"SELECT COUNT(*) FROM UpsInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                sql = $@"SELECT COUNT(*) FROM UpsInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 // This counts readings between one and three AlarmUnits after the
                                 // alarm start. With a unit of 5, that is 5 to 15 minutes after the
                                 // start.
-                                var gridRecord = conn.Query<int>(sql, new { S1 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
+                                var gridRecord = conn.Query<int>(sql, new { DeviceID = setting.DeviceID, S1 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
                                 // A single matching reading, where start equals end, skips this
                                 // test and keeps its count.
                                 if (result.AlarmStartTime != result.AlarmEndTime)
@@ -314,11 +314,11 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 int alarmUnit = setting.AlarmUnit;
                                 if (period.Seconds < 59 && !(period.Minutes > alarmUnit))
                                     alarmUnit = 0;
-                                sql = $@"SELECT COUNT(*) FROM FirewallInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                sql = $@"SELECT COUNT(*) FROM FirewallInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 // This counts readings between one and three AlarmUnits after the
                                 // alarm start. With a unit of 5, that is 5 to 15 minutes after the
                                 // start.
-                                var gridRecord = conn.Query<int>(sql, new { S1 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
+                                var gridRecord = conn.Query<int>(sql, new { DeviceID = setting.DeviceID, S1 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = result.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
                                 // A single matching reading, where start equals end, skips this
                                 // test and keeps its count.
                                 if (result.AlarmStartTime != result.AlarmEndTime)
