@@ -77,7 +77,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             if (alarmItem == Item.HddUsageWarning)
                             {
                                 ////Mix DiskInfo
-                                sql = @"SELECT COUNT(DISTINCT InfoID) AS AlarmCount,AVG(D.Usage) AS AlarmValue,MIN(TT.RecordDateTime) AlarmStartTime,MAX(TT.RecordDateTime) AlarmEndTime FROM [MacInfo] TT Left Join DiskInfo D ON TT.InfoID = D.SourceInfoID 
+                                sql = @"SELECT COUNT(DISTINCT TT.InfoID) AS AlarmCount,AVG(D.Usage) AS AlarmValue,MIN(TT.RecordDateTime) AlarmStartTime,MAX(TT.RecordDateTime) AlarmEndTime FROM [MacInfo] TT Left Join DiskInfo D ON TT.InfoID = D.SourceInfoID 
                                           WHERE D.DeviceNo = 4 AND TT.DeviceID = @DeviceID AND D.Usage > @AlarmLimit AND TT.RecordDateTime>=@RecordTime
                                             AND @AlarmTime>=(SELECT IFNULL((SELECT RecordTime FROM AlarmRecords WHERE AlarmNo=4 AND DeviceNo=4 AND DeviceID = @DeviceID ORDER BY RecordTime Desc LIMIT 1), @AlarmTime));";
                             }
@@ -123,16 +123,16 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             var diffTimeA = new TimeSpan(DateTime.Now.Ticks - output.AlarmEndTime.Ticks);
                             // An alarm stands only if the last matching reading lies within one
                             // cycle of now and at least one reading matched.
-                            if (diffTimeA.Minutes <= setting.AlarmCycle && output.AlarmCount > 0)
+                            if (diffTimeA.TotalMinutes <= setting.AlarmCycle && output.AlarmCount > 0)
                             {
                                 var dts = new TimeSpan(DateTime.Now.Ticks - output.AlarmStartTime.Ticks);
                                 var diffUnit = setting.AlarmUnit;
                                 if (dts.Seconds < 59 && dts.Minutes <= diffUnit) diffUnit = 0;
-                                sql = @"SELECT COUNT(*) FROM MacInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                sql = @"SELECT COUNT(*) FROM MacInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 // Counts readings between AlarmUnit and three AlarmUnits after the
                                 // first match. With AlarmUnit 5, that is 5 to 15 minutes after the
                                 // start.
-                                var count = con.Query<int>(sql, new {S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)}).FirstOrDefault();
+                                var count = con.Query<int>(sql, new {DeviceID = setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)}).FirstOrDefault();
                                 // A single matching reading (start equal to end) skips the
                                 // continuity check and keeps its count.
                                 if (output.AlarmStartTime != output.AlarmEndTime)
@@ -267,16 +267,16 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             ////若有符合之連續不重覆警告週期，且次數>0，表示中間中斷，不予警告
                             var diffTimeA = new TimeSpan(DateTime.Now.Ticks - output.AlarmEndTime.Ticks);
                             // Kept only if the last oversized reading is within one cycle of now.
-                            if (diffTimeA.Minutes <= setting.AlarmCycle && output.AlarmCount > 0)
+                            if (diffTimeA.TotalMinutes <= setting.AlarmCycle && output.AlarmCount > 0)
                             {
                                 var dts = new TimeSpan(DateTime.Now.Ticks - output.AlarmStartTime.Ticks);
                                 var diffUnit = setting.AlarmUnit;
                                 if (dts.Seconds < 59 && dts.Minutes <= diffUnit) diffUnit = 0;
-                                sql = @"SELECT COUNT(*) FROM OutlookInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                sql = @"SELECT COUNT(*) FROM OutlookInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 // Counts readings from one to three AlarmUnits after the first
                                 // oversized reading, to tell a continuous series from a broken
                                 // one.
-                                var count = con.Query<int>(sql, new {S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)}).FirstOrDefault();
+                                var count = con.Query<int>(sql, new {DeviceID = setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)}).FirstOrDefault();
                                 if (output.AlarmStartTime != output.AlarmEndTime)
                                 {
                                     if (count > 0)
