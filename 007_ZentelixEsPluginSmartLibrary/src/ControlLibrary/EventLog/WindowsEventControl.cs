@@ -38,7 +38,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.EventLog
             string netIp = CommonActionControl.NetService.GetLocalIP();
             // Only the device row for this machine is used, matched by loopback or by the local
             // address, because the event log read is always local.
-            List<Row> Devices = da.LoadDevices(Item.Windows).Where(x=> x.Ip == "127.0.0.1" || x.Ip == netIp).ToList();
+            List<Row> Devices = da.LoadDevices(Item.Windows).Where(x=> x.Ip == "127.0.0.1" || x.Ip == netIp).Take(1).ToList();
             if (Devices.Count == 0)
             {
                 Devices.Add(new WorkingInfoControl().LocalDevice());
@@ -50,9 +50,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.EventLog
 
             try
             {
-                // Each device runs both targets in parallel on the same two target objects, so
-                // with more than one device the counts and DeviceId of several devices are mixed
-                // in one object.
+                // The single device runs both targets in parallel, each on its own target object,
+                // so the counts and DeviceId of one target are never shared with another thread.
                 Parallel.ForEach(Devices, device =>
                 {
                     Parallel.ForEach(targets, target =>
