@@ -5,7 +5,7 @@ namespace Zentelix.EsPlugin.SmartTool
     /// <summary>
     /// App.xaml 的互動邏輯
     /// </summary>
-    public class App : Application
+    public partial class App : Application
     {
     }
 }
