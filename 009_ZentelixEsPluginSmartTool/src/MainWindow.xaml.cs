@@ -413,10 +413,10 @@ namespace Zentelix.EsPlugin.SmartTool
                         }
                         if (!string.IsNullOrEmpty(alarmValue))
                         {
-                            // The cloud HDD threshold is written and shown as received, without
-                            // the 100-minus flip used by LoadDbSetting and the HDD limit handler.
-                            dbSettings["WindowsHddAlarmLimit"] = alarmValue;
-                            WindowsHddAlarmLimit.Text = dbSettings["WindowsHddAlarmLimit"];
+                            // The cloud HDD threshold is shown as received and stored with the
+                            // 100-minus flip used by LoadDbSetting and the HDD limit handler.
+                            dbSettings["WindowsHddAlarmLimit"] = (100 - int.Parse(alarmValue)).ToString();
+                            WindowsHddAlarmLimit.Text = alarmValue;
                         }
                     }
                     if (set.TypeKey.ToUpper() == "WINDOWSFLOWUSAGEWARNING")
@@ -737,9 +737,8 @@ namespace Zentelix.EsPlugin.SmartTool
         {
             // Quotes are stripped so that the name cannot close the quoted argument passed to net.
             string name = (serviceName ?? string.Empty).Replace("\"", string.Empty);
-            // Process.Start does not wait, so the stop and start commands are launched back to
-            // back with no wait for the stop to finish.
-            System.Diagnostics.Process.Start("net", "stop \"" + name + "\"");
+            // The start command is launched only after the stop command has exited.
+            System.Diagnostics.Process.Start("net", "stop \"" + name + "\"").WaitForExit();
             System.Diagnostics.Process.Start("net", "start \"" + name + "\"");
         }
         #endregion
@@ -849,9 +848,10 @@ namespace Zentelix.EsPlugin.SmartTool
         private void WindowsHddAlarmLimit_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             // The stored HDD value is the complement of what is shown, so typing 85 stores "15".
-            // The load step at 351 reverses it. int.Parse throws on empty or decimal text such as
-            // "85.5", and nothing here catches that.
-            dbSettings["WindowsHddAlarmLimit"] = (100 - int.Parse(WindowsHddAlarmLimit.Text)).ToString();
+            // The load step at 351 reverses it. Empty or decimal text such as "85.5" is not
+            // stored, so the previous value stays.
+            if (int.TryParse(WindowsHddAlarmLimit.Text, out var limit))
+                dbSettings["WindowsHddAlarmLimit"] = (100 - limit).ToString();
         }
 
         private void WindowsHddAlarmCycle_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -934,7 +934,8 @@ namespace Zentelix.EsPlugin.SmartTool
 
         private void EsxiHddAlarmLimit_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            dbSettings["EsxiHddAlarmLimit"] = (100 - int.Parse(EsxiHddAlarmLimit.Text)).ToString();
+            if (int.TryParse(EsxiHddAlarmLimit.Text, out var limit))
+                dbSettings["EsxiHddAlarmLimit"] = (100 - limit).ToString();
         }
 
         private void EsxiHddAlarmCycle_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -1026,7 +1027,8 @@ namespace Zentelix.EsPlugin.SmartTool
 
         private void LinuxHddAlarmLimit_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            dbSettings["LinuxHddAlarmLimit"] = (100 - int.Parse(LinuxHddAlarmLimit.Text)).ToString();
+            if (int.TryParse(LinuxHddAlarmLimit.Text, out var limit))
+                dbSettings["LinuxHddAlarmLimit"] = (100 - limit).ToString();
         }
 
         private void LinuxHddAlarmCycle_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -1141,7 +1143,8 @@ namespace Zentelix.EsPlugin.SmartTool
 
         private void MacHddAlarmLimit_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            dbSettings["MacHddAlarmLimit"] = (100 - int.Parse(MacHddAlarmLimit.Text)).ToString();
+            if (int.TryParse(MacHddAlarmLimit.Text, out var limit))
+                dbSettings["MacHddAlarmLimit"] = (100 - limit).ToString();
         }
 
         private void MacHddAlarmCycle_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -1256,7 +1259,8 @@ namespace Zentelix.EsPlugin.SmartTool
 
         private void NasHddAlarmLimit_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            dbSettings["NasHddAlarmLimit"] = (100 - int.Parse(NasHddAlarmLimit.Text)).ToString();
+            if (int.TryParse(NasHddAlarmLimit.Text, out var limit))
+                dbSettings["NasHddAlarmLimit"] = (100 - limit).ToString();
         }
 
         private void NasHddAlarmCycle_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -1359,8 +1363,9 @@ namespace Zentelix.EsPlugin.SmartTool
         private void RaidSizeAlarmLimit_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             // The RAID size limit is stored as the complement: typing 90 stores "10". The input
-            // must be whole-number text, or int.Parse throws.
-            dbSettings["RaidSizeAlarmLimit"] = (100 - int.Parse(RaidSizeAlarmLimit.Text)).ToString();
+            // must be whole-number text, or it is not stored.
+            if (int.TryParse(RaidSizeAlarmLimit.Text, out var limit))
+                dbSettings["RaidSizeAlarmLimit"] = (100 - limit).ToString();
         }
 
         private void RaidSizeAlarmCycle_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -1534,7 +1539,8 @@ namespace Zentelix.EsPlugin.SmartTool
         {
             // The value is stored as the complement on a decimal basis: typing 87.5 stores "12.5".
             // LoadDbSetting reverses this on the next start.
-            dbSettings["UpsCapacityAlarmLimit"] = (100 - decimal.Parse(UpsCapacityAlarmLimit.Text)).ToString();
+            if (decimal.TryParse(UpsCapacityAlarmLimit.Text, out var limit))
+                dbSettings["UpsCapacityAlarmLimit"] = (100 - limit).ToString();
         }
 
         private void UpsCapacityAlarmCycle_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -1926,15 +1932,18 @@ namespace Zentelix.EsPlugin.SmartTool
                     TxtIp.FourthByte = ips[3];
                     TxtIp.Visibility = Visibility.Visible;
                     LblIp.Content = "IP";
+                    TxtHost.Visibility = Visibility.Hidden;
+                    TxtHost.Text = "";
                 }
                 else
                     TxtHost.Text = ip;
                 TxtPort.Text = row.Port.ToString();
                 TxtAcc.Text = row.Acc;
-                // The password is decrypted only when stored. Otherwise the box keeps its previous
-                // content.
+                // The password is decrypted only when stored. Otherwise the box is cleared.
                 if (!string.IsNullOrEmpty(row.Pwd))
                     TxtPwd.Password = CommonActionControl.StringEncrypt.aesDecryptBase64(row.Pwd);
+                else
+                    TxtPwd.Password = string.Empty;
                 TxtPlacement.Text = row.Placement;
                 // Editing switches to update mode and shows the record's own ID, so the save
                 // updates that row.
