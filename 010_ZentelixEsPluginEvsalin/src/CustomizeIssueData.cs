@@ -69,9 +69,9 @@ namespace Zentelix.EsPlugin.Evsalin
                         StartDateValue = now.AddDays(1 - now.Day);
                         break;
                     case KpiCycles.Quarter:
-                        // Moves back to the first month of the quarter, then to day 1, e.g.
-                        // 2024-08-17 goes back (8-1)%3 = 1 month to July 17, then to July 1.
-                        StartDateValue = now.AddMonths(0 - (now.Month - 1) % 3).AddDays(1 - now.Day);
+                        // Moves to day 1, then back to the first month of the quarter, e.g.
+                        // 2024-08-17 goes to August 1, then back (8-1)%3 = 1 month to July 1.
+                        StartDateValue = now.AddDays(1 - now.Day).AddMonths(0 - (now.Month - 1) % 3);
                         break;
                     case KpiCycles.Year:
                         StartDateValue = new DateTime(now.Year, 1, 1);
