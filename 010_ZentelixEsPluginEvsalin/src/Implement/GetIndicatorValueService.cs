@@ -85,7 +85,7 @@ namespace Zentelix.EsPlugin.Evsalin.Implement
                 string actualValueString = enumerable.FirstOrDefault();
                 if (!string.IsNullOrEmpty(actualValueString))
                 {
-                    actualValue = Convert.ToDecimal(actualValueString, CultureInfo.CurrentCulture);
+                    actualValue = Convert.ToDecimal(actualValueString, CultureInfo.InvariantCulture);
                 }
             }
 
