@@ -39,6 +39,7 @@ namespace Zentelix.EsPlugin.Evsalin
         private IWebRequestService _webReqeustService = null;
         private IGetIndicatorValueService _getIndicatorValueService = null;
         private string _host = string.Empty;
+        private readonly object _executeLock = new object();
 
         public OMPCloudCustomizeReportYFPlugin()
         {
@@ -68,8 +69,9 @@ namespace Zentelix.EsPlugin.Evsalin
             PluginExecuteResult result = null;
             try
             {
-                lock (_pluginData = new CustomizeReportData())
+                lock (_executeLock)
                 {
+                    _pluginData = new CustomizeReportData();
                     var customizeRequestBody = JsonConvert.DeserializeObject<CustomizeRequestBody>(message.body.content);
 
                     var requestBody = JsonConvert.DeserializeObject<ConfigureRequestBody>(customizeRequestBody.Configure);
