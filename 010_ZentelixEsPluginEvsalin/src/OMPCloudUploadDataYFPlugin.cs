@@ -14,9 +14,9 @@ namespace Zentelix.EsPlugin.Evsalin
         private ReportData ReportData { get; set; }
 
         /// <summary>
-        /// One shared set of indicator definitions per plugin instance. Each run writes values into
-        /// these same objects, so values from an earlier run remain on any entry whose fetch fails
-        /// in a later run. Every Multiple entry needs a non-null MultipleData with both children
+        /// One shared set of indicator definitions per plugin instance. Each run clears and then
+        /// writes values into these same objects, so an entry whose fetch fails carries no value
+        /// from an earlier run. Every Multiple entry needs a non-null MultipleData with both children
         /// set. Otherwise InitializeReportsData throws and the whole run returns a failed result.
         /// </summary>
         private readonly IEnumerable<IssueData> IssueDatas = new[]
@@ -769,6 +769,13 @@ namespace Zentelix.EsPlugin.Evsalin
             {
                 try
                 {
+                    item.ActualTargetValue = 0;
+                    if (item.DisplayMode == DisplayMode.Multiple)
+                    {
+                        item.MultipleData.RateIssueData.ActualTargetValue = 0;
+                        item.MultipleData.PointData = Enumerable.Empty<string>();
+                        item.MultipleData.ValueData = Enumerable.Empty<string>();
+                    }
                     switch (item.DisplayMode)
                     {
                         // A Single entry gets only a current value, queried with its own IssueID,
@@ -787,7 +794,7 @@ namespace Zentelix.EsPlugin.Evsalin
                             if (string.IsNullOrEmpty(item.IssueID))
                             {
                                 // If this call throws, the history fetch below is skipped for this
-                                // entry, and the entry keeps whatever series it had before.
+                                // entry, and the entry keeps an empty series.
                                 item.MultipleData.RateIssueData.ActualTargetValue = GetRealTimeActualTargetValue(item.MultipleData.RateIssueData);
                                 GetHistoryTargetValue(item, item.MultipleData.ValuesIssueData);
                             }
