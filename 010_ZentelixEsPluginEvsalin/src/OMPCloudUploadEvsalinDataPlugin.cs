@@ -1003,12 +1003,11 @@ namespace Zentelix.EsPlugin.Evsalin
             // If no entries come back, PointData and ValueData keep whatever they already held.
             if (dataResults.Length > 0)
             {
-                // Select is lazy, so the indexing into each entry runs only when PointData and
-                // ValueData are enumerated. That happens during JsonConvert.SerializeObject in
-                // Execute, outside the per-indicator try block. Index 0 is the time axis and index
-                // 1 is the event description in the sample layout.
-                issueData.MultipleData.PointData = dataResults.Select(p => p.Values<string>().ToArray()[0]);
-                issueData.MultipleData.ValueData = dataResults.Select(p => p.Values<string>().ToArray()[1]);
+                // The selections are materialized here, so the indexing into each entry runs
+                // inside the per-indicator try block. Index 0 is the time axis and index 1 is the
+                // value.
+                issueData.MultipleData.PointData = dataResults.Select(p => p.Values<string>().ToArray()[0]).ToArray();
+                issueData.MultipleData.ValueData = dataResults.Select(p => p.Values<string>().ToArray()[1]).ToArray();
             }
         }
 
