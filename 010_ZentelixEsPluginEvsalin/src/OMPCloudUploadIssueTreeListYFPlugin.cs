@@ -37,10 +37,11 @@ namespace Zentelix.EsPlugin.Evsalin
 
         public override string LogFileName { get { return "DataCollection_OMPCloudUploadIssueTreeListYF"; } }
 
+        private readonly object _syncRoot = new object();
         IssueTreeListData _pluginData = null;
         /// <summary>
-        /// Set by Solution when a node's key equals the target id; it is never reset here, so a
-        /// value from an earlier call survives into the next one.
+        /// Set by Solution when a node's key equals the target id; it is cleared at the start of
+        /// every call.
         /// </summary>
         PluginIssueTree _targetLeaf = null;
 
@@ -69,10 +70,12 @@ namespace Zentelix.EsPlugin.Evsalin
 
             try
             {
-                // A new IssueTreeListData is assigned and locked in the same step, so each call
-                // locks its own fresh object.
-                lock (_pluginData = new IssueTreeListData())
+                // Calls are serialized on one shared lock object; each call gets a fresh
+                // IssueTreeListData and a cleared target leaf.
+                lock (_syncRoot)
                 {
+                    _pluginData = new IssueTreeListData();
+                    _targetLeaf = null;
                     IList<IssueTreeListItem> issueTreeListItems = new List<IssueTreeListItem>();
                     // There is always exactly one account set, named "Default", holding the whole
                     // list.
