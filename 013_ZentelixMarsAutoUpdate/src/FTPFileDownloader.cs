@@ -195,7 +195,10 @@ namespace Zentelix.Mars.AutoUpdate
                     try
                     {
                         if (errorCount > 0)
+                        {
                             File.Delete(targetPath);
+                            request = CreateRetryRequest(request, sourceUri);
+                        }
                         fs = new FileStream(targetPath, FileMode.Append);
                         fileOffset = fs.Length;
                         request.ContentOffset = fileOffset;
@@ -255,6 +258,17 @@ namespace Zentelix.Mars.AutoUpdate
                     fs.Close();
                 }
             }
+        }
+
+        private static FtpWebRequest CreateRetryRequest(FtpWebRequest sent, Uri sourceUri)
+        {
+            FtpWebRequest request = (FtpWebRequest)FtpWebRequest.Create(sourceUri);
+            request.Credentials = sent.Credentials;
+            request.Proxy = sent.Proxy;
+            request.Method = sent.Method;
+            request.UseBinary = sent.UseBinary;
+            request.KeepAlive = sent.KeepAlive;
+            return request;
         }
 
         private static void DownloadFileFromWeb(Uri sourceUri, string proxyAddress, string targetPath)
