@@ -121,13 +121,13 @@ namespace Zentelix.Mars.AutoUpdate
 
                 #region 否则从远程获取
                 DownloadFileFromWeb(SourceUrl, ProxyAddress, temporyFileNanme);
-                File.Move(temporyFileNanme, TargetPath);
-                if (!string.IsNullOrEmpty(MD5) && AutoUpdateUtils.ComputeMD5IgnoreError(this.TargetPath) != this.MD5)
+                if (!string.IsNullOrEmpty(MD5) && AutoUpdateUtils.ComputeMD5IgnoreError(temporyFileNanme) != this.MD5)
                 {
                     string message = string.Format("Download File([SourceUrl {0}] [TargetPath {1}] [LocalConsultPath {2}] [MD5 {3}]) Error:{4}",
                         SourceUrl, TargetPath, LocalConsultPath, MD5, "MD5 Not Match");
                     throw new UpdateException(message);
                 }
+                File.Move(temporyFileNanme, TargetPath);
                 return new FileDownloadResult(FileDownloadType.DownloadFromWeb, SourceUrl, TargetPath, LocalConsultPath, MD5);
                 #endregion
             }
