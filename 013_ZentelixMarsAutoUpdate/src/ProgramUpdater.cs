@@ -153,7 +153,8 @@ namespace Zentelix.Mars.AutoUpdate
 
 		private void DoUpdate(object state)
 		{
-			if (this._context == null || this._context.IsBusy || this._context.CancellationPending)
+			AsyncTaskContext context = this._context;
+			if (context == null || context.IsBusy || context.CancellationPending)
 			{
 				return;
 			}
@@ -161,9 +162,9 @@ namespace Zentelix.Mars.AutoUpdate
 			try
 			{
 				this._isRunning = true;
-				this._context.SetStartStatus();
+				context.SetStartStatus();
 				this._downloader = this.CreateProgramDownloader(this._sourceUrl, this._proxyAddress);
-				DownloadResult downloadResult = this._downloader.Start(this._context);
+				DownloadResult downloadResult = this._downloader.Start(context);
 				if (downloadResult.HasLastVersionAndDownloaded)
 				{
 					string text = Path.Combine(downloadResult.TargetPath, "Setup.exe");
@@ -185,7 +186,7 @@ namespace Zentelix.Mars.AutoUpdate
 				{
 					this._timer.Change(new TimeSpan(0, 1, 0, 0), new TimeSpan(-1L));
 				}
-				this._context.SetStopStatus();
+				context.SetStopStatus();
 			}
 		}
 
@@ -193,7 +194,7 @@ namespace Zentelix.Mars.AutoUpdate
 		{
 			if (File.Exists(exeFileName))
 			{
-				string args = string.Format("{0} {1}", runningPath, downloadedPath);
+				string args = string.Format("{0} {1}", ProgramUpdater.QuoteArg(runningPath), ProgramUpdater.QuoteArg(downloadedPath));
 				Process process = ProgramUpdater.CallSetup(exeFileName, args);
 				process.Start();
 				return;
@@ -205,6 +206,15 @@ namespace Zentelix.Mars.AutoUpdate
 		protected virtual ProgramDownloader CreateProgramDownloader(string sourceUrl, string proxyAddress)
 		{
 			return new ProgramDownloader(sourceUrl, proxyAddress);
+		}
+
+		private static string QuoteArg(string value)
+		{
+			if (value == null)
+			{
+				return value;
+			}
+			return "\"" + (value.EndsWith("\\") ? value + "\\" : value) + "\"";
 		}
 
 		private static Process CallSetup(string exeFileName, string args)
