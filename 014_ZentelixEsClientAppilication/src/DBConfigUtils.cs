@@ -22,7 +22,10 @@ namespace Zentelix.EsClient.Appilication
                 ExceptionLog("ReadDBConfig", e);
                 DebugLog("读取失败 返回一份空的配置");
                 var config = new DBConfig();
-                SaveDBConfig(config);
+                if (!DBConfigExist())
+                {
+                    SaveDBConfig(config);
+                }
                 return config;
             }
         }
