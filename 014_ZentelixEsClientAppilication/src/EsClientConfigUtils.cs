@@ -33,7 +33,7 @@ namespace Zentelix.EsClient.Appilication
             {
                 ExceptionLog("ReadEsClientConfig error.", e, logName);
                 DebugLog("读取失败 返回一份空的配置",logName);
-                return CreateNewConfig(true);
+                return CreateNewConfig(false);
             }
         }
 
