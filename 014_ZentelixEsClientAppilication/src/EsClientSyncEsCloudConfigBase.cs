@@ -98,6 +98,10 @@ namespace Zentelix.EsClient.Appilication
                     _broadcastMre.Reset();
                     _broadcastMre.WaitOne();
                     IsRunning = true;
+                    if (IsCancel)
+                    {
+                        break;
+                    }
                     DoUpdate();
                 }
                 catch (Exception ex)
