@@ -163,6 +163,11 @@ namespace Zentelix.EsClient.Appilication
             FileLog.LogException(LogFileName, content, ex);
         }
 
+        private static string FormEncode(string value)
+        {
+            return value == null ? string.Empty : Uri.EscapeDataString(value);
+        }
+
         /// <summary>
         /// Calls to this method, and the string formatting in their arguments, are removed from
         /// non-DEBUG builds.
@@ -263,11 +268,11 @@ namespace Zentelix.EsClient.Appilication
             //增量abf客户没有contractEmail
             if (string.IsNullOrEmpty(contractEmail))
             {
-                requestParams = string.Format(ParamsRegister, username, password, remark, agreeToUxImproving, agreeToE10Examination, agreeToTMS);
+                requestParams = string.Format(ParamsRegister, FormEncode(username), FormEncode(password), FormEncode(remark), agreeToUxImproving, agreeToE10Examination, agreeToTMS);
             }
             else
             {
-                requestParams = string.Format(ParamsRegister2, username, password, remark, contractEmail, agreeToUxImproving, agreeToE10Examination, agreeToTMS);
+                requestParams = string.Format(ParamsRegister2, FormEncode(username), FormEncode(password), FormEncode(remark), FormEncode(contractEmail), agreeToUxImproving, agreeToE10Examination, agreeToTMS);
             }
 
             // Zero is a sentinel for no status received. If the exception is thrown before
@@ -362,7 +367,7 @@ namespace Zentelix.EsClient.Appilication
         {
             var result = new EsResult();
             var requestUrl = string.Format(EsCloudUserPasswordUrl, EsCloudUrlUtils.EsCloudApi, CustomerCode, AccessToken);
-            var requestParams = string.Format(ParamsUpdatePassword, password);
+            var requestParams = string.Format(ParamsUpdatePassword, FormEncode(password));
             var statusCode = (HttpStatusCode)0;
             try
             {
