@@ -159,18 +159,12 @@ namespace Zentelix.EsClient.Appilication
 
             foreach (var leftServer in left)
             {
-                foreach (var rightServer in right)
-                {
-                    if (!ServerAreEqual(leftServer, rightServer)) return false;
-                }
+                if (!right.Any(rightServer => ServerAreEqual(leftServer, rightServer))) return false;
             }
 
             foreach (var rightServer in right)
             {
-                foreach (var leftServer in left)
-                {
-                    if (!ServerAreEqual(rightServer, leftServer)) return false;
-                }
+                if (!left.Any(leftServer => ServerAreEqual(rightServer, leftServer))) return false;
             }
 
             return true;
@@ -400,9 +394,9 @@ namespace Zentelix.EsClient.Appilication
         }
 
         /// <summary>
-        /// Reset comes before WaitOne, so each pass needs a Set issued after the Reset. _running
-        /// tells Stop whether a pass is in progress. Exceptions are logged and the loop waits
-        /// again.
+        /// Reset comes right after WaitOne wakes, so a Set issued during a pass starts another
+        /// pass. _running tells Stop whether a pass is in progress. Exceptions are logged and the
+        /// loop waits again.
         /// </summary>
         private void Execute()
         {
@@ -410,8 +404,8 @@ namespace Zentelix.EsClient.Appilication
             {
                 try
                 {
-                    _broadcastMre.Reset();
                     _broadcastMre.WaitOne();
+                    _broadcastMre.Reset();
                     _running = true;
                     DoBroadcast();
                 }
