@@ -100,9 +100,9 @@ namespace Zentelix.EsClient.Appilication
             {
                 // Null account or password append as empty values.
                 connectionString.Append("; User ID=");
-                connectionString.Append(account);
+                connectionString.Append(QuoteConnectionValue(account));
                 connectionString.Append("; Password=");
-                connectionString.Append(pwd);
+                connectionString.Append(QuoteConnectionValue(pwd));
             }
             // Example: "SRV", SQL login "sa", pwd "p", db "X", pool 10 gives "Data Source=SRV;
             // Initial Catalog=X; User ID=sa; Password=p; Max Pool Size=10;" with " Pooling=true;"
@@ -122,6 +122,22 @@ namespace Zentelix.EsClient.Appilication
                 connectionString.Append(";");
             }
             return connectionString.ToString();
+        }
+
+        /// <summary>
+        /// 连接字符串值含分号、引号或首尾空白时以双引号括起，内部双引号加倍
+        /// </summary>
+        private static string QuoteConnectionValue(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+            if (value.IndexOfAny(new[] { ';', '\'', '"' }) < 0 && value.Trim() == value)
+            {
+                return value;
+            }
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
