@@ -96,10 +96,10 @@ namespace Zentelix.EsClient.Appilication
                     break;
                 case "2"://用户自定义
                     var customProxy = new WebProxy(ip, port);
-                    customProxy.Credentials = new NetworkCredential(username, pwd, domain);
-                    // UseDefaultCredentials = true is set after the explicit credentials, so the
-                    // stored user name and password may not be the ones sent.
+                    // UseDefaultCredentials = true is set before the explicit credentials, so the
+                    // stored user name and password are the ones sent.
                     customProxy.UseDefaultCredentials = true;
+                    customProxy.Credentials = new NetworkCredential(username, pwd, domain);
                     WebRequest.DefaultWebProxy = customProxy;
                     break;
                 case "3"://EsClient Proxy
@@ -163,21 +163,21 @@ namespace Zentelix.EsClient.Appilication
                 //代理检查,HTTP/INFO 检查边界服务器健康状况
 
                 var req = WebRequest.Create(EsCloudUrlUtils.EsCloudApi + "/info");
-                // The proxy goes only on this request, except type "1", which changes credentials
-                // on the shared default proxy itself.
+                // The proxy goes only on this request; type "1" uses a fresh copy of the system
+                // proxy settings.
                 switch (proxyType)
                 {
                     case "1"://使用浏览器默认代理配置
                         contentBuilder.Append("ByBrowser");
-                        var proxy1 = WebRequest.DefaultWebProxy;
+                        var proxy1 = WebRequest.GetSystemWebProxy();
                         proxy1.Credentials = CredentialCache.DefaultNetworkCredentials;
                         req.Proxy = proxy1;
                         break;
                     case "2"://用户自定义
                         contentBuilder.Append("ByManual");
                         var customProxy = new WebProxy(ip, port);
-                        customProxy.Credentials = new NetworkCredential(username, pwd, domain);
                         customProxy.UseDefaultCredentials = true;
+                        customProxy.Credentials = new NetworkCredential(username, pwd, domain);
                         req.Proxy = customProxy;
                         break;
                     case "3"://EsClient Proxy
