@@ -80,11 +80,11 @@ namespace Zentelix.EsClient.Appilication
                 StartConsumer();
                 _isStarted = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // On failure, Stop tears down any partial consumer. Its own errors are swallowed
                 // so that the original failure path still releases the mutex.
-                DebugLog("Error in Start,Rool Back");
+                ExceptionLog("Error in Start,Rool Back", ex);
                 try
                 {
                     Stop();
@@ -93,6 +93,7 @@ namespace Zentelix.EsClient.Appilication
                 {
 
                 }
+                throw;
             }
             finally
             {
@@ -148,38 +149,50 @@ namespace Zentelix.EsClient.Appilication
         {
             try
             {
-                // Rebuilds the consumer when it is missing, stopped or has lost its channel.
-                // Shutdown and start are tried separately, so a failed shutdown still allows a
-                // fresh connection.
-                if (RabbitMQFactory.EventingBasicConsumer == null ||
-                    !RabbitMQFactory.EventingBasicConsumer.IsRunning ||
-                    RabbitMQFactory.EventingBasicConsumer.Model == null ||
-                    !RabbitMQFactory.EventingBasicConsumer.Model.IsOpen)
+                GetOperationRight();
+                try
                 {
-                    try
+                    if (!_isStarted)
                     {
-                        DebugLog("Shutdown Consumer Begin");
-                        ShutDownConsumer();
-                        DebugLog("Shutdown Consumer Success");
+                        return;
                     }
-                    catch (Exception ex)
+                    // Rebuilds the consumer when it is missing, stopped or has lost its channel.
+                    // Shutdown and start are tried separately, so a failed shutdown still allows a
+                    // fresh connection.
+                    if (RabbitMQFactory.EventingBasicConsumer == null ||
+                        !RabbitMQFactory.EventingBasicConsumer.IsRunning ||
+                        RabbitMQFactory.EventingBasicConsumer.Model == null ||
+                        !RabbitMQFactory.EventingBasicConsumer.Model.IsOpen)
                     {
-                        ExceptionLog("Shutdown Consumer Error!", ex);
+                        try
+                        {
+                            DebugLog("Shutdown Consumer Begin");
+                            ShutDownConsumer();
+                            DebugLog("Shutdown Consumer Success");
+                        }
+                        catch (Exception ex)
+                        {
+                            ExceptionLog("Shutdown Consumer Error!", ex);
+                        }
+                        try
+                        {
+                            DebugLog("Start Consumer Begin");
+                            StartConsumer();
+                            DebugLog("Start Consumer Success");
+                        }
+                        catch (Exception ex)
+                        {
+                            ExceptionLog("Start Consumer Error!", ex);
+                        }
                     }
-                    try
+                    else
                     {
-                        DebugLog("Start Consumer Begin");
-                        StartConsumer();
-                        DebugLog("Start Consumer Success");
-                    }
-                    catch (Exception ex)
-                    {
-                        ExceptionLog("Start Consumer Error!", ex);
+                        DebugLog("Consumer is running");
                     }
                 }
-                else
+                finally
                 {
-                    DebugLog("Consumer is running");
+                    ReleaseOperationRight();
                 }
             }
             catch (Exception ex)
