@@ -307,9 +307,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 
                             //檢查是否在警告時間範圍，有解除告警時間範圍
                             var diff = new TimeSpan(DateTime.Now.Ticks - result.AlarmEndTime.Ticks);
-                            // TimeSpan.Minutes is only the minutes component (0–59), not the
-                            // total. A gap of 1 h 05 min reads as 5 here.
-                            if (diff.Minutes <= setting.AlarmCycle && result.AlarmCount > 0)
+                            // TimeSpan.TotalMinutes is the whole gap. A gap of 1 h 05 min reads as
+                            // 65 here.
+                            if (diff.TotalMinutes <= setting.AlarmCycle && result.AlarmCount > 0)
                             {
                                 //檢查是否在勾稽完整的設定區間內
                                 sql = string.Empty;

@@ -170,7 +170,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                         // This is the time since the last matching reading. The alarm stays live
                         // only if that reading is recent and something matched.
                         var remainTime = new TimeSpan(DateTime.Now.Ticks - output.AlarmEndTime.Ticks);
-                        if (remainTime.Minutes <= setting.AlarmCycle && output.AlarmCount > 0)
+                        if (remainTime.TotalMinutes <= setting.AlarmCycle && output.AlarmCount > 0)
                         {
                             var elapsedTime = new TimeSpan(DateTime.Now.Ticks - output.AlarmStartTime.Ticks);
 

@@ -305,10 +305,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 result.AlarmLevel = condition.WarningLevel;
                                 result.AlarmLimit = (decimal)condition.AbnormalValue;
                             }
-                            // This is the time since the last matching reading. Only its Minutes
-                            // component is compared with the cycle.
+                            // This is the time since the last matching reading. Its total
+                            // minutes are compared with the cycle.
                             var checkupsPeriod = new TimeSpan(DateTime.Now.Ticks - result.AlarmEndTime.Ticks);
-                            if (checkupsPeriod.Minutes <= setting.AlarmCycle && result.AlarmCount > 0)
+                            if (checkupsPeriod.TotalMinutes <= setting.AlarmCycle && result.AlarmCount > 0)
                             {
                                 TimeSpan period = new TimeSpan(DateTime.Now.Ticks - result.AlarmStartTime.Ticks);
                                 int alarmUnit = setting.AlarmUnit;

@@ -152,11 +152,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 
                             }
 
-                            // TimeSpan.Minutes is only the minutes component (0–59), not the total
-                            // span. So the freshness test compares AlarmCycle against that
-                            // component alone.
+                            // TimeSpan.TotalMinutes is the whole span, so the freshness test
+                            // compares AlarmCycle against all of it.
                             var alarmDiff = new TimeSpan(DateTime.Now.Ticks - rt.AlarmEndTime.Ticks);
-                            if (alarmDiff.Minutes <= setting.AlarmCycle && rt.AlarmCount > 0)
+                            if (alarmDiff.TotalMinutes <= setting.AlarmCycle && rt.AlarmCount > 0)
                             {
                                 // 測試是否可預防偶發性
                                 var alarmSpan = new TimeSpan(DateTime.Now.Ticks - rt.AlarmStartTime.Ticks);
