@@ -156,11 +156,11 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 if (ss2.Seconds < 59 && ss2.Minutes <= AlarmUnit)
                                     AlarmUnit = 0;
 
-                                sql = "SELECT COUNT(*) FROM VeeamInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
-                                // Counts readings from any device between one and three AlarmUnits
+                                sql = "SELECT COUNT(*) FROM VeeamInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                // Counts readings of this device between one and three AlarmUnits
                                 // after the first failing reading; with AlarmUnit 5 and a start of
                                 // 10:00 that is 10:05 to 10:15.
-                                int TC = Dapper.SqlMapper.Query<int>(conn, sql, new { S1 = info.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = info.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }, buffered: true).FirstOrDefault();
+                                int TC = Dapper.SqlMapper.Query<int>(conn, sql, new { setting.DeviceID, S1 = info.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = info.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }, buffered: true).FirstOrDefault();
 
                                 // A single failing reading (start equals end) skips the follow-up
                                 // check and keeps its count.
@@ -594,11 +594,11 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 if (ss2.Seconds < 59 && ss2.Minutes <= AlarmUnit)
                                     AlarmUnit = 0;
 
-                                sql = "SELECT COUNT(*) FROM iLOInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                sql = "SELECT COUNT(*) FROM iLOInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 // Counts readings between one and three AlarmUnits after the first
                                 // unhealthy reading, the same follow-up interval the backup check
                                 // uses.
-                                int TC = Dapper.SqlMapper.Query<int>(conn, sql, new { S1 = info.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = info.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }, buffered: true).FirstOrDefault();
+                                int TC = Dapper.SqlMapper.Query<int>(conn, sql, new { setting.DeviceID, S1 = info.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = info.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }, buffered: true).FirstOrDefault();
 
                                 if (info.AlarmStartTime != info.AlarmEndTime)
                                 {

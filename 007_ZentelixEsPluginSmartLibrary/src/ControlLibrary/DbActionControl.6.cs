@@ -130,12 +130,12 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 // span with 59 in its seconds part keeps AlarmUnit.
                                 if(currentace.Seconds < 59 && currentace.Minutes <= DecideResumeTimes) DecideResumeTimes = 0;
 
-                                var QueryString = @"SELECT COUNT(*) FROM EsxiInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                var QueryString = @"SELECT COUNT(*) FROM EsxiInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
 
-                                // Counts readings for any device taken between one and three
+                                // Counts readings of this device taken between one and three
                                 // AlarmUnits after the alarm start; with none, a span of several
                                 // readings is dropped at line 116.
-                                var CheckCount = conn.Query<int>(QueryString, new { S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
+                                var CheckCount = conn.Query<int>(QueryString, new { setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
                                 if (output.AlarmStartTime != output.AlarmEndTime)
                                 {
                                     if (CheckCount > 0)

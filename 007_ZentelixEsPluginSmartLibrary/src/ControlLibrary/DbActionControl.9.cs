@@ -163,12 +163,12 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 // The delay is computed here, but the code below does not read it.
                                 if (alarmSpan.Seconds < 59 && alarmSpan.Minutes <= delay) delay = 0;
 
-                                Sql = "SELECT COUNT(*) FROM SwitchInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
-                                // This counts SwitchInfo rows of every device between one and
+                                Sql = "SELECT COUNT(*) FROM SwitchInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                                // This counts SwitchInfo rows of this device between one and
                                 // three AlarmUnits after the first abnormal reading. Zero means no
                                 // later readings, and the abnormal span is then discarded as
                                 // stale.
-                                var rcount = conn.Query<int>(Sql, new { S1 = rt.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = rt.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
+                                var rcount = conn.Query<int>(Sql, new { setting.DeviceID, S1 = rt.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = rt.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
 
                                 // When start equals end there is a single abnormal sample, and it
                                 // keeps its count without the follow-up check.
@@ -411,7 +411,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             }
 
                             //確認最後一次異常是否已超出異常記錄時間
-                            Sql = "SELECT COUNT(*) FROM MsSqlInfo WHERE RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
+                            Sql = "SELECT COUNT(*) FROM MsSqlInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                             if (alarmItem == AlarmInfo.Item.SecurityWarning)
                             {
                                 Sql = "SELECT COUNT(*) FROM WindowsEvent WHERE EventTarget = 'Security_MsSqlLogin' AND EventDateTime >= @S1 AND EventDateTime <= @S2;";
@@ -419,7 +419,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                             // Other rows, one to three AlarmUnits after the first failure, show
                             // whether the failure is still recent. If there are none, the alarm is
                             // dropped when it covers more than one sample.
-                            var rCount = conn.Query<int>(Sql, new { S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
+                            var rCount = conn.Query<int>(Sql, new { setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3) }).FirstOrDefault();
                             if (output.AlarmStartTime != output.AlarmEndTime)
                             {
                                 if (rCount > 0)
