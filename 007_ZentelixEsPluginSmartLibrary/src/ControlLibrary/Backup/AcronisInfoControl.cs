@@ -84,13 +84,13 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                 {
                     dt = da.LoadDevices(Item.Windows);
                 }
-                Parallel.ForEach(dt, device =>
+                Parallel.ForEach(dt.Take(1), device =>
                 {
                     AcronisInfoClass Partinfo = new AcronisInfoClass();
                     Task Tks = new Task();
                     Date Dts = new Date();
-                    // Each device opens its own connections to the same two local files, so every
-                    // iteration reads the same data.
+                    // Every device would read the same two local files, so only the first device
+                    // is processed.
                     SQLiteConnection sqliteCon = new SQLiteConnection("Data Source =C:/ProgramData/Acronis/MonitoringServer/am-database/collector.db");
                     SQLiteConnection sqliteCon1 = new SQLiteConnection("Data Source =C:/ProgramData/Acronis/TaskManager/task_manager_db.sqlite3");
                     sqliteCon.Open();

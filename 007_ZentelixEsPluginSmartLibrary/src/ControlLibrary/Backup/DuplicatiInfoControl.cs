@@ -19,15 +19,15 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
             DbActionControl da = new DbActionControl();
             try
             {
-                // With no Duplicati device the Windows devices are used instead, and each one
-                // reads the same server database.
+                // With no Duplicati device the Windows devices are used instead. Each would read
+                // the same server database, so only the first device is processed.
                 List<Row> devices = da.LoadDevices(Item.Duplicati);
                 if (devices.Count == 0)
                 {
                     devices = da.LoadDevices(Item.Windows);
                 }
 
-                Parallel.ForEach(devices, device =>
+                Parallel.ForEach(devices.Take(1), device =>
                 {
                     SQLiteConnection conn = null;
                     SQLiteConnection conn3 = null;

@@ -20,7 +20,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
             try
             {
                 var devices = da.LoadDevices(DeviceInfoClass.Item.Windows);
-                Parallel.ForEach(devices, (device) => 
+                Parallel.ForEach(devices.Take(1), (device) => 
                 {
                     try
                     {

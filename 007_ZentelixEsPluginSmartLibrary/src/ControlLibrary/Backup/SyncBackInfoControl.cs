@@ -20,15 +20,15 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
 
             try
             {
-                // With no SyncBack device the Windows devices are used instead, and each one reads
-                // the same log folder.
+                // With no SyncBack device the Windows devices are used instead. Each would read
+                // the same log folder, so only the first device is processed.
                 List<Row> devices = da.LoadDevices(Item.SyncBack);
                 if (devices.Count == 0 )
                 {
                     devices = da.LoadDevices(Item.Windows);
                 }
 
-                Parallel.ForEach(devices, device =>
+                Parallel.ForEach(devices.Take(1), device =>
                 {
                     try
                     {

@@ -23,7 +23,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                 {
                     devices = da.LoadDevices(DeviceInfoClass.Item.Windows);
                 }
-                Parallel.ForEach(devices, (device) =>
+                Parallel.ForEach(devices.Take(1), (device) =>
                 {
                     try
                     {

@@ -3,6 +3,7 @@ using Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 
@@ -17,7 +18,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
             try
             {
                 var devices = da.LoadDevices(DeviceInfoClass.Item.Windows);
-                Parallel.ForEach(devices, (device) => 
+                Parallel.ForEach(devices.Take(1), (device) => 
                 {
                     var info = new WindowsServerInfoClass();
                     var deviceTargets = new List<WindowsServerInfoClass>();

@@ -22,7 +22,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup.Synology
                 {
                     devices = da.LoadDevices(DeviceInfoClass.Item.Windows);
                 }
-                Parallel.ForEach(devices, (device) =>
+                Parallel.ForEach(devices.Take(1), (device) =>
                 {
                     try
                     {
