@@ -93,10 +93,10 @@ namespace Zentelix.EsClient.Appilication
             {
                 try
                 {
-                    // Reset before waiting drops any signal raised while the previous DoUpdate
-                    // ran, so requests made during an update are coalesced or lost.
-                    _broadcastMre.Reset();
+                    // Reset right after waking, so a request made during an update starts
+                    // another one.
                     _broadcastMre.WaitOne();
+                    _broadcastMre.Reset();
                     IsRunning = true;
                     if (IsCancel)
                     {
@@ -157,7 +157,7 @@ namespace Zentelix.EsClient.Appilication
         }
 
         /// <summary>
-        /// Wakes the worker; if it is mid-update the signal is cleared by the next Reset.
+        /// Wakes the worker; if it is mid-update, another update follows.
         /// </summary>
         public void RequestUpdate()
         {

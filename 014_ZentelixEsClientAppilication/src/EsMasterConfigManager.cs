@@ -407,6 +407,10 @@ namespace Zentelix.EsClient.Appilication
                     _broadcastMre.WaitOne();
                     _broadcastMre.Reset();
                     _running = true;
+                    if (_cancel)
+                    {
+                        break;
+                    }
                     DoBroadcast();
                 }
                 catch (Exception ex)
