@@ -90,9 +90,10 @@ namespace Zentelix.EsClient.Appilication
             switch (proxyType)
             {
                 case "1"://使用浏览器默认代理配置
-                    // This keeps the current default proxy and only attaches the logged-on user's
-                    // network credentials; it assumes DefaultWebProxy is not null at this point.
-                    WebRequest.DefaultWebProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
+                    // The system proxy settings with the logged-on user's network credentials.
+                    var systemProxy = WebRequest.GetSystemWebProxy();
+                    systemProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
+                    WebRequest.DefaultWebProxy = systemProxy;
                     break;
                 case "2"://用户自定义
                     var customProxy = new WebProxy(ip, port);
