@@ -21,7 +21,7 @@ namespace Zentelix.EsClient.Management
             {
                 try
                 {
-                    string loginData = string.Format(EsClientManagementRequestConst.EsCloudCustomerServiceLoginData, txtUserAccount.Text.Trim().Split('\\').Length > 1 ? txtUserAccount.Text.Trim().Split('\\')[1] : txtUserAccount.Text.Trim(), txtUserPWD.Text);
+                    string loginData = string.Format(EsClientManagementRequestConst.EsCloudCustomerServiceLoginData, txtUserAccount.Text.Trim().Split('\\').Length > 1 ? txtUserAccount.Text.Trim().Split('\\')[1] : txtUserAccount.Text.Trim(), Uri.EscapeDataString(txtUserPWD.Text));
                     HttpStatusCode statusCode;
                     string responseData;
                     HttpUtils.HttpFormPost(EsClientManagementRequestConst.EsCloudCustomerServiceLoginUrl, loginData, _esClientConfig == null ? "" : _esClientConfig.ProxyAddress, out statusCode, out responseData);
