@@ -960,7 +960,7 @@ namespace Zentelix.EsPlugin.Evsalin
                 var actualTargetValueString = valueResult.FirstOrDefault();
                 if (!string.IsNullOrEmpty(actualTargetValueString))
                     actualTargetValue = Convert.ToDecimal(actualTargetValueString
-                        , CultureInfo.CurrentCulture);
+                        , CultureInfo.InvariantCulture);
             }
 
             return actualTargetValue;

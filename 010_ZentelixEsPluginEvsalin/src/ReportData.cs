@@ -84,9 +84,8 @@ namespace Zentelix.EsPlugin.Evsalin
 
             foreach (string item in issueData.MultipleData.ValueData)
             {
-                // Values are parsed with the current culture, so "1,5" is 1.5 only under a
-                // comma-decimal culture.
-                formatValues.Add(issueData.GetIndicatorText(issueData.MultipleData.ValuesIssueData, Convert.ToDecimal(item, CultureInfo.CurrentCulture)).Replace("%", ""));
+                // The service writes values with a decimal point, whatever the local culture.
+                formatValues.Add(issueData.GetIndicatorText(issueData.MultipleData.ValuesIssueData, Convert.ToDecimal(item, CultureInfo.InvariantCulture)).Replace("%", ""));
             }
             return formatValues;
         }
