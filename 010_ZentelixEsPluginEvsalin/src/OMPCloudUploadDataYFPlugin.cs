@@ -839,8 +839,7 @@ namespace Zentelix.EsPlugin.Evsalin
             // example, a "result" of 14 rows yields 12 points.
             var result1 = result.Skip(2).ToArray();
 
-            // If there are no period rows, PointData and ValueData are left as they were. They are
-            // not cleared.
+            // If there are no period rows, PointData and ValueData stay empty.
             if (result1.Length > 0)
             {
                 // In each row, the first value is taken as the period label and the second as the

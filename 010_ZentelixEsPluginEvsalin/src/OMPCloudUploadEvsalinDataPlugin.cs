@@ -876,6 +876,13 @@ namespace Zentelix.EsPlugin.Evsalin
             foreach (var issueData in ReportData.IssueDatas)
                 try
                 {
+                    issueData.ActualTargetValue = 0;
+                    if (issueData.DisplayMode == DisplayMode.Multiple)
+                    {
+                        issueData.MultipleData.RateIssueData.ActualTargetValue = 0;
+                        issueData.MultipleData.PointData = Enumerable.Empty<string>();
+                        issueData.MultipleData.ValueData = Enumerable.Empty<string>();
+                    }
                     // A DisplayMode other than Single or Multiple is silently left without data.
                     switch (issueData.DisplayMode)
                     {
@@ -1000,7 +1007,7 @@ namespace Zentelix.EsPlugin.Evsalin
             // "list" and "total_count" entries as well as the "data" rows.
             var dataResults = resultData.Skip(2).ToArray();
 
-            // If no entries come back, PointData and ValueData keep whatever they already held.
+            // If no entries come back, PointData and ValueData stay empty.
             if (dataResults.Length > 0)
             {
                 // The selections are materialized here, so the indexing into each entry runs
