@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using Xunit;
 using Zentelix.EsClient.Appilication;
@@ -20,6 +21,7 @@ namespace Core.Tests
             Root.Answer("GET", "api/EsCloudUser/Registered", "true");
             Root.Answer("GET", "api/EsCloudUser/IsActivated", "false");
             Root.Answer("GET", "api/EsCloudUser/IsActivated.status", "404");
+            Root.Answer("POST", "api/EsCloudUser", "");
             Host.Start();
         }
 
@@ -59,6 +61,14 @@ namespace Core.Tests
             NetworkUtils.GetEsClientCustomerIssueService(Local, null).UploadIssue("issue-text", out response, out succeeded);
             Assert.True(succeeded);
             Assert.Single(_root.Requests("/api/upload/CustomerIssues", "issue-text"));
+
+            // a database config that cannot be read is left as it is
+            File.WriteAllText(PathUtils.DBConfigPath, "<DBConfig>");
+            var dbConfig = NetworkUtils.GetDBConfigService(Local, null);
+            dbConfig.Reload();
+            Assert.Empty(dbConfig.GetDBConnectionInfoDic());
+            Assert.Equal("<DBConfig>", File.ReadAllText(PathUtils.DBConfigPath));
+            File.Delete(PathUtils.DBConfigPath);
         }
 
         [Fact]
@@ -68,6 +78,10 @@ namespace Core.Tests
             Assert.Equal(EsResultStatus.OK, user.CheckRegistered().StatusCode);
             Assert.Equal(EsResultStatus.EsCloudNotFound, user.CheckActived().StatusCode);
             Assert.Single(_root.Requests("/api/EsCloudUser/Registered", "token-1"));
+
+            // a password with form characters reaches the cloud whole
+            Assert.Equal(EsResultStatus.OK, user.Register("u1", "p&w=1", "", true, true, true, null).StatusCode);
+            Assert.Single(_root.Requests("username=u1&password=p%26w%3D1&remark=&"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.ServiceProcess;
 using Xunit;
 using Zentelix.EsCloud.Install;
@@ -47,6 +48,14 @@ namespace Install.Tests
                 Assert.Equal("已安裝，服務已啟動。", result.Message);
                 Assert.DoesNotContain("開始複製檔案", messages);
                 Assert.Equal(ServiceControllerStatus.Running, service.Status);
+
+                // The same folder written another way is the same install, so nothing is cleaned.
+                File.WriteAllText(Path.Combine(esClient, "keep.txt"), "");
+                // set as the install wizard sets it when the user picks the folder
+                typeof(EsCloudInstallContext).GetProperty("InstallToTargetPathDirectly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, true);
+                context.TargetPath = Path.Combine(target, ".");
+                Assert.Equal("已安裝，服務已啟動。", installer.Install(context).Message);
+                Assert.True(File.Exists(Path.Combine(esClient, "keep.txt")));
             }
             finally
             {
