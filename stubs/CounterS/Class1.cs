@@ -1,5 +1,5 @@
 // Stand-in for the Evsalin ERP's COM class CounterS.Class1 (CLSID 00A91E05-752B-11D2-A762-0080C86DC5CF),
-// which hands out the ERP database connection string. Compile-only: 010's ITMTAUpdatePlugin creates
+// which hands out the ERP database connection string. Compile-only: Evsalin's ITMTAUpdatePlugin creates
 // the COM object through Type.GetTypeFromCLSID, which aborts Mono, so this type is never instantiated.
 using System;
 

@@ -10,7 +10,7 @@ using Zentelix.Mars.AutoUpdate;
 namespace Update.Tests
 {
     /// <summary>
-    /// 013's updater against an update source served by the HTTP stand-in. The downloader's
+    /// The auto-update library's updater against an update source served by the HTTP stand-in. The downloader's
     /// folder hooks (protected virtual) point at a temp version tree instead of the test's bin.
     /// </summary>
     public class UpdaterTests : IDisposable

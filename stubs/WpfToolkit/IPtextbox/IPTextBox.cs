@@ -1,5 +1,5 @@
 // Stand-in for IPtextbox.IPTextBox from the IPtextbox package, which is not served here. Written
-// from the SmartTool (009) MainWindow: it reads and writes the four parts of an IPv4 address
+// from the SmartTool MainWindow: it reads and writes the four parts of an IPv4 address
 // through FirstByte..FourthByte and sets IsEnabled/Visibility.
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,5 @@
 // Stand-in for the IntegerUpDown/DoubleUpDown number boxes of the Extended.Wpf.Toolkit package,
-// which is not served here. Written from the SmartTool (009) XAML and code: they set Minimum and
+// which is not served here. Written from the SmartTool XAML and code: they set Minimum and
 // Maximum in markup, style Width/Margin, handle LostKeyboardFocus and read/write Text.
 using System.Windows.Controls;
 using System.Windows.Markup;
