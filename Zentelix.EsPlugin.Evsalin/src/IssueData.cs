@@ -1,6 +1,7 @@
 using Zentelix.EsPlugin.Evsalin.Implement;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data.SqlClient;
 
 namespace Zentelix.EsPlugin.Evsalin
@@ -116,6 +117,20 @@ namespace Zentelix.EsPlugin.Evsalin
             // Assigning KpiCycle runs its setter, so this also recomputes both dates from the
             // current time. It overwrites any dates set before this call.
             KpiCycle = issueData.KpiCycle;
+        }
+
+        /// <summary>
+        /// 清除上一次获取的指标值，Multiple组同时清除比率值与历史数值
+        /// </summary>
+        public void ClearValues()
+        {
+            ActualTargetValue = 0;
+            if (DisplayMode == DisplayMode.Multiple)
+            {
+                MultipleData.RateIssueData.ActualTargetValue = 0;
+                MultipleData.PointData = Enumerable.Empty<string>();
+                MultipleData.ValueData = Enumerable.Empty<string>();
+            }
         }
 
         /// <summary>

@@ -769,13 +769,7 @@ namespace Zentelix.EsPlugin.Evsalin
             {
                 try
                 {
-                    item.ActualTargetValue = 0;
-                    if (item.DisplayMode == DisplayMode.Multiple)
-                    {
-                        item.MultipleData.RateIssueData.ActualTargetValue = 0;
-                        item.MultipleData.PointData = Enumerable.Empty<string>();
-                        item.MultipleData.ValueData = Enumerable.Empty<string>();
-                    }
+                    item.ClearValues();
                     switch (item.DisplayMode)
                     {
                         // A Single entry gets only a current value, queried with its own IssueID,

@@ -876,13 +876,7 @@ namespace Zentelix.EsPlugin.Evsalin
             foreach (var issueData in ReportData.IssueDatas)
                 try
                 {
-                    issueData.ActualTargetValue = 0;
-                    if (issueData.DisplayMode == DisplayMode.Multiple)
-                    {
-                        issueData.MultipleData.RateIssueData.ActualTargetValue = 0;
-                        issueData.MultipleData.PointData = Enumerable.Empty<string>();
-                        issueData.MultipleData.ValueData = Enumerable.Empty<string>();
-                    }
+                    issueData.ClearValues();
                     // A DisplayMode other than Single or Multiple is silently left without data.
                     switch (issueData.DisplayMode)
                     {
