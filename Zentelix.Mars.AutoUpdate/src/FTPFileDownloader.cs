@@ -170,20 +170,7 @@ namespace Zentelix.Mars.AutoUpdate
             long fileOffset = 0;
             try
             {
-                FtpWebRequest request = (FtpWebRequest)FtpWebRequest.Create(sourceUri);
-                // 使用指定的用户名和密码。
-                request.Credentials = new NetworkCredential(nm, pd);
-                if (!string.IsNullOrEmpty(proxyAddress))
-                {
-                    WebProxy proxy = new WebProxy(proxyAddress);
-                    request.UseDefaultCredentials = false;
-                    request.Proxy = proxy;
-                }
-                // 下载时设置请求的方法为下载文件。
-                request.Method = WebRequestMethods.Ftp.DownloadFile;
-                // 二进制流模式。
-                request.UseBinary = true;
-                request.KeepAlive = false;
+                FtpWebRequest request = CreateRequest(sourceUri, proxyAddress, nm, pd);
 
                 int errorCount =0;
 
@@ -197,7 +184,7 @@ namespace Zentelix.Mars.AutoUpdate
                         if (errorCount > 0)
                         {
                             File.Delete(targetPath);
-                            request = CreateRetryRequest(request, sourceUri);
+                            request = CreateRequest(sourceUri, proxyAddress, nm, pd);
                         }
                         fs = new FileStream(targetPath, FileMode.Append);
                         fileOffset = fs.Length;
@@ -260,14 +247,25 @@ namespace Zentelix.Mars.AutoUpdate
             }
         }
 
-        private static FtpWebRequest CreateRetryRequest(FtpWebRequest sent, Uri sourceUri)
+        /// <summary>
+        /// A sent request can't be sent again, so each attempt gets a new one.
+        /// </summary>
+        private static FtpWebRequest CreateRequest(Uri sourceUri, string proxyAddress, string nm, string pd)
         {
             FtpWebRequest request = (FtpWebRequest)FtpWebRequest.Create(sourceUri);
-            request.Credentials = sent.Credentials;
-            request.Proxy = sent.Proxy;
-            request.Method = sent.Method;
-            request.UseBinary = sent.UseBinary;
-            request.KeepAlive = sent.KeepAlive;
+            // 使用指定的用户名和密码。
+            request.Credentials = new NetworkCredential(nm, pd);
+            if (!string.IsNullOrEmpty(proxyAddress))
+            {
+                WebProxy proxy = new WebProxy(proxyAddress);
+                request.UseDefaultCredentials = false;
+                request.Proxy = proxy;
+            }
+            // 下载时设置请求的方法为下载文件。
+            request.Method = WebRequestMethods.Ftp.DownloadFile;
+            // 二进制流模式。
+            request.UseBinary = true;
+            request.KeepAlive = false;
             return request;
         }
 
