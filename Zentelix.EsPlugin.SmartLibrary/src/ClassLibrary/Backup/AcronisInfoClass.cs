@@ -158,6 +158,14 @@ namespace Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Backup
         [Description("使用者")]
         public string MaintenanceExpiration { get; set; }
 
+        /// <summary>
+        /// A separate object holding the same values.
+        /// </summary>
+        public AcronisInfoClass Copy()
+        {
+            return (AcronisInfoClass)MemberwiseClone();
+        }
+
         [Description("維護合約到期日")]
         public AcronisInfoClass()
         {

@@ -55,20 +55,6 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
         }
 
         /// <summary>
-        /// Makes a separate object holding the same values as the given one.
-        /// </summary>
-        private static AcronisInfoClass CopyInfo(AcronisInfoClass src)
-        {
-            AcronisInfoClass copy = new AcronisInfoClass();
-            foreach (var p in typeof(AcronisInfoClass).GetProperties())
-            {
-                if (p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
-                    p.SetValue(copy, p.GetValue(src, null), null);
-            }
-            return copy;
-        }
-
-        /// <summary>
         /// 取得Acronis備份相關資訊
         /// </summary>
         public List<AcronisInfoClass> GetInfo()
@@ -315,11 +301,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                             // A copy of Partinfo is added and inserted for every
                                             // matching plan row, so later changes do not show in
                                             // entries already in infos.
-                                            AcronisInfoClass Entry = CopyInfo(Partinfo);
-                                            lock (infos)
-                                            {
-                                                infos.Add(Entry);
-                                            }
+                                            AcronisInfoClass Entry = Partinfo.Copy();
+                                            infos.Add(Entry);
                                             da.InsertData(Entry);
                                         }
                                     }

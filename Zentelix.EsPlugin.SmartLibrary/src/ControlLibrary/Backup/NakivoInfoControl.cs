@@ -138,10 +138,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                         }
 
 
-                        lock (infos)
-                        {
-                            infos.Add(info);
-                        }
+                        infos.Add(info);
                     }
                 }
                 catch (System.Exception ex)

@@ -225,10 +225,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                         // A record is written each time a destination line is
                                         // found, so the destination is taken as the last field of
                                         // a profile.
-                                        lock (infos)
-                                        {
-                                            infos.Add(info);
-                                        }
+                                        infos.Add(info);
                                         da.InsertData(info);
                                     }
                                 }

@@ -96,10 +96,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                         if (!info.PlanName.Contains("測試"))
                                         {
                                             info.Status = CommonSplit("工作完成狀態: ", line);
-                                            lock (infos)
-                                            {
-                                                infos.Add(info);
-                                            }
+                                            infos.Add(info);
                                             da.InsertData(info);
                                         }
                                         info = new VeritasInfoClass();

@@ -21,7 +21,6 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                 Parallel.ForEach(devices.Take(1), (device) => 
                 {
                     var info = new WindowsServerInfoClass();
-                    var deviceTargets = new List<WindowsServerInfoClass>();
                     try
                     {
                         System.Diagnostics.EventLog eventLog = new System.Diagnostics.EventLog("Application");
@@ -43,16 +42,12 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup
                                 info.IP = ip.ToString();
                                 info.Computer = System.Environment.MachineName;
 
-                                deviceTargets.Add(info);
+                                targets.Add(info);
                             }
 
                     }
 
-                        da.InsertData(deviceTargets);
-                        lock (targets)
-                        {
-                            targets.AddRange(deviceTargets);
-                        }
+                        da.InsertData(targets);
                 }
                 catch (Exception ex)
                     {

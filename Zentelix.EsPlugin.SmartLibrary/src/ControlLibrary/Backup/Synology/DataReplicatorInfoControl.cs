@@ -59,10 +59,7 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Backup.Synology
                                             info.Status = "成功";
                                         }
                                         info.EndTime = end;
-                                        lock (infos)
-                                        {
-                                            infos.Add(info);
-                                        }
+                                        infos.Add(info);
                                         da.InsertData(info);
                                         info = new DataReplicatorInfoClass();
                                         info.StartTime = "";
