@@ -14,8 +14,8 @@ namespace Zentelix.EsClient.Management
         }
 
         /// <summary>
-        /// Install mode, opened by the installer as "install [userAccount:X userPWD:Y]"; the account
-        /// and password come back when the installer steps back to this tool.
+        /// Install mode, opened by the installer as "install [userAccount:X]"; the account, and the
+        /// password in the userPWD environment variable, come back when the installer steps back.
         /// </summary>
         public frmManagementNew(string[] args)
         {
@@ -26,6 +26,7 @@ namespace Zentelix.EsClient.Management
                 if (arg.StartsWith("userAccount:"))
                 {
                     txtUserAccount.Text = arg.Substring("userAccount:".Length);
+                    txtUserPWD.Text = System.Environment.GetEnvironmentVariable("userPWD") ?? "";
                     isPreviousStepFromInstall = true;
                 }
                 else if (arg.StartsWith("userPWD:"))

@@ -259,12 +259,15 @@ namespace Zentelix.EsCloud.Install
             {
                 StringBuilder argumentsStr = new StringBuilder("install");
                 argumentsStr.Append(" userAccount:" + _installController.InstallModel.UserLgoinData.UserAccount);
-                argumentsStr.Append(" userPWD:" + _installController.InstallModel.UserLgoinData.UserPassword);
+                // The password reaches the tool through the environment it inherits, which other
+                // users can't read, and not through its command line.
+                Environment.SetEnvironmentVariable("userPWD", _installController.InstallModel.UserLgoinData.UserPassword);
                 string currentPath = AppDomain.CurrentDomain.BaseDirectory;
                 string bin = Path.Combine(currentPath, @"EsClient\0.0.0.0");
                 string errorInfo;
                 bool result = OpenWithParams(Path.Combine(bin, "Zentelix.EsClient.Management.exe"),
                     argumentsStr.ToString(), bin, out errorInfo);
+                Environment.SetEnvironmentVariable("userPWD", null);
                 if (!result)
                 {
                     _installController.InstallModel.CurrentStep = InstallStep.SelectComponent;

@@ -44,6 +44,12 @@ namespace Management.Tests
                 Assert.Equal(new[] { "登入失敗" }, Ui.Run(() => Ui.Click(form, "btnNext_Click")));
                 Assert.Equal("tabPage_Login", Ui.Get<TabControl>(form, "tabControl1").SelectedTab.Name);
             }
+            // The wizard stepping back passes the account as an argument and the password in the
+            // environment, out of the command line.
+            Environment.SetEnvironmentVariable("userPWD", "pw");
+            using (var form = new frmManagementNew(new[] { "install", "userAccount:cust@example.com" }))
+                Assert.Equal("pw", Ui.Get<TextBox>(form, "txtUserPWD").Text);
+            Environment.SetEnvironmentVariable("userPWD", null);
         }
 
         [Fact]
