@@ -78,5 +78,13 @@ namespace SmartLibrary.Tests
             da.ClearTable(DateTime.Now.AddDays(-1));
             Assert.Equal(1L, Db.Scalar<long>("SELECT COUNT(*) FROM OutlookInfo WHERE DeviceID = @device", new { device }));
         }
+
+        [Fact]
+        public void WindowsStoragesOfADeviceWithoutReadingsStayEmpty()
+        {
+            var row = new Zentelix.EsPlugin.SmartLibrary.ClassLibrary.Report.Windows.PcInfoClass.Row();
+            Assert.Equal(0m, da.GetWindowsStorages(ref row));
+            Assert.Equal(0m, row.ramSize);
+        }
     }
 }

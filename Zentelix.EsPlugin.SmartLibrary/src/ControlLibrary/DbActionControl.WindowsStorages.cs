@@ -40,9 +40,10 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
 
                         dynamic dynamicWindows = conn.Query(sqlWindowsInfo, new { deviceId = pcInfo.deviceId }).FirstOrDefault();
 
-                        // Throws a runtime binder exception when the device has no WindowsInfo
-                        // row, because FirstOrDefault then returns null and the dynamic member
-                        // access fails.
+                        // A device with no WindowsInfo row yet has no storage data, and its row
+                        // is left as it is.
+                        if (dynamicWindows == null)
+                            return result;
                         pcInfo.infoId = dynamicWindows.InfoID;
                         pcInfo.ramSize = dynamicWindows.RamSize;
 
