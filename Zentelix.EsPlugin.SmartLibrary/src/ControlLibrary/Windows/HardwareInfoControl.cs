@@ -40,10 +40,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Windows
                     // serverRoles entry.
                     devices[0].ID = Guid.Parse(serverRoles[serverRoles.Count - 1]);
                 }
-                // Every iteration writes the same shared info object, so with more than one
-                // matching device the fields can mix between devices; the value returned is
-                // whatever was written last.
-                Parallel.ForEach(devices, (device) =>
+                // Every iteration writes the same shared info object, so the devices run one at a
+                // time and each row is stored whole; the value returned is the last device's.
+                Parallel.ForEach(devices, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (device) =>
                 {
                     // A failure for one device is logged and does not stop the others or reach the
                     // caller.
@@ -137,9 +136,9 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary.Windows
                     devices.Add(new WorkingInfoControl().LocalDevice());
                     devices[0].ID = Guid.Parse(serverRoles[serverRoles.Count - 1]);
                 }
-                // The single info object is shared across iterations, so the last device processed
-                // decides what is returned.
-                Parallel.ForEach(devices, (device) =>
+                // The single info object is shared across iterations, so the devices run one at a
+                // time and the last device processed decides what is returned.
+                Parallel.ForEach(devices, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (device) =>
                 {
                     try
                     {
