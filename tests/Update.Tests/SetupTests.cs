@@ -15,6 +15,7 @@ namespace Update.Tests
     public class SetupTests : IDisposable
     {
         private const string ServiceName = "Zentelix.EsCloud.EsClient";
+        private const string OldServiceName = "Zentelix.E10.EsClient";
         private const string ServiceExe = "Zentelix.EsClient.Start.exe";
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "Update.Tests-" + Guid.NewGuid().ToString("N"));
 
@@ -25,20 +26,23 @@ namespace Update.Tests
 
         public void Dispose()
         {
-            try
+            foreach (var name in new[] { ServiceName, OldServiceName })
             {
-                var service = new ServiceController(ServiceName);
-                if (service.Status != ServiceControllerStatus.Stopped)
+                try
                 {
-                    service.Stop();
-                    for (int i = 0; i < 80 && service.Status != ServiceControllerStatus.Stopped; i++)
+                    var service = new ServiceController(name);
+                    if (service.Status != ServiceControllerStatus.Stopped)
                     {
-                        System.Threading.Thread.Sleep(250);
+                        service.Stop();
+                        for (int i = 0; i < 80 && service.Status != ServiceControllerStatus.Stopped; i++)
+                        {
+                            System.Threading.Thread.Sleep(250);
+                        }
                     }
                 }
-            }
-            catch (InvalidOperationException)
-            {
+                catch (InvalidOperationException)
+                {
+                }
             }
             Directory.Delete(_dir, true);
         }
@@ -80,6 +84,35 @@ namespace Update.Tests
             Assert.False(Directory.Exists(Version("1.0.0.0001")));
             Assert.True(Directory.Exists(Version("1.0.0.0002")));
             Assert.Contains("Clean Version:1.0.0.0001", log);
+        }
+
+        [Fact]
+        public void RollbackRestartsTheOldNamedServiceWhoseUninstallFailed()
+        {
+            // Only the old-named service is installed, from a folder that is not the old version's,
+            // so its uninstall from 1.0.0.0002 fails and Setup rolls back.
+            Directory.CreateDirectory(Version("legacy"));
+            Directory.CreateDirectory(Version("1.0.0.0002"));
+            Directory.CreateDirectory(Version("1.0.0.0003"));
+            Directory.CreateDirectory(Path.Combine(_dir, "services"));
+            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+            {
+                File.Copy(file, Path.Combine(Version("legacy"), Path.GetFileName(file)));
+                File.Copy(file, Path.Combine(Version("1.0.0.0003"), Path.GetFileName(file)));
+            }
+            File.WriteAllText(Path.Combine(_dir, "services", OldServiceName + ".service"), "ImagePath=" + Path.Combine(Version("legacy"), ServiceExe));
+
+            var info = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\"", Path.Combine(Version("1.0.0.0003"), "Setup.exe"), Version("1.0.0.0002"), Version("1.0.0.0003")))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            using (var setup = Process.Start(info))
+            {
+                setup.StandardOutput.ReadToEnd();
+                Assert.True(setup.WaitForExit(120000));
+            }
+            Assert.Equal(ServiceControllerStatus.Running, new ServiceController(OldServiceName).Status);
         }
     }
 }

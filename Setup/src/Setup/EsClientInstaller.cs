@@ -52,11 +52,13 @@ namespace Setup {
             if (Zentelix.Mars.AutoUpdate.WindowsServiceUtils.ServiceIsExisted(WindowsServiceName) ||
                 unstalledOld) {
                 WriteLogMessage("Unistall Old Windows Service");
+                // Recorded before the uninstall, so rollback restarts the old name even if it
+                // throws.
+                _unistalledOld = unstalledOld;
                 // The executable must still exist in the old directory, or UnInstallService throws
                 // before anything is removed.
                 UnInstallService(System.IO.Path.Combine(_oldBaseDirectory, WindowsServiceExeName));
                 _uninstalled = true;
-                _unistalledOld = unstalledOld;
             }
             WriteLogMessage("Install New Windows Service");
             InstallService(System.IO.Path.Combine(_newBaseDirectory, WindowsServiceExeName));
