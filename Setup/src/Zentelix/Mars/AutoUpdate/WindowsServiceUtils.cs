@@ -44,15 +44,14 @@ namespace Zentelix.Mars.AutoUpdate
                         return;
                     case ServiceControllerStatus.Paused:
                         sc.Continue();
-                        // Resetting the counter after issuing a command restarts the full wait; a
-                        // service that keeps falling back to stopped or paused keeps this loop
-                        // going.
+                        // Resetting the counter after Continue restarts the full wait. A service
+                        // that keeps falling back to stopped is started again within the same
+                        // 100 passes, and then the wait fails.
                         i = 1;
                         break;
                     case ServiceControllerStatus.Stopped:
                         // Pending states fall through and simply wait for the next refresh.
                         sc.Start();
-                        i = 1;
                         break;
                 }
                 Thread.Sleep(6000);
