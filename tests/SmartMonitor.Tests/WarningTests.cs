@@ -59,6 +59,18 @@ namespace SmartMonitor.Tests
         }
 
         [Fact]
+        public void SeriesYoungerThanOneUnitFires()
+        {
+            // a ten-minute cycle in five-minute units, past the limit since three minutes ago
+            Env.Setting("MacCpuAlarmLimit", "90"); Env.Setting("MacCpuAlarmCycle", "10"); Env.Setting("MacCpuAlarmUnit", "5");
+            Guid device = Env.Device(Item.Mac, 0, "0.0.0.0").ID;
+            foreach (int minutes in new[] { 3, 1 })
+                Env.Exec("INSERT INTO MacInfo(InfoID,DeviceID,CpuUsage,RecordDateTime) VALUES(@I,@D,95,@T)", new { I = Guid.NewGuid(), D = device, T = DateTime.Now.AddMinutes(-minutes) });
+
+            Assert.Contains(device.ToString("N"), new Warn.Mac.CpuUsage().Execute().DataContent);
+        }
+
+        [Fact]
         public void ThresholdsFromDefinitionListUnlessSetLocally()
         {
             // the shipped list: UpsOutputLoadWarning every 300 s, Option warningInterval 900 s, abnormalValue 80

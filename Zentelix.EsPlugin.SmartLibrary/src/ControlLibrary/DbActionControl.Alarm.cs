@@ -131,8 +131,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 sql = @"SELECT COUNT(*) FROM MacInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 // Counts readings between AlarmUnit and three AlarmUnits after the
                                 // first match. With AlarmUnit 5, that is 5 to 15 minutes after the
-                                // start.
-                                var count = con.Query<int>(sql, new {DeviceID = setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)}).FirstOrDefault();
+                                // start; a series younger than one unit counts from its start.
+                                var count = con.Query<int>(sql, new {DeviceID = setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(diffUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)}).FirstOrDefault();
                                 // A single matching reading (start equal to end) skips the
                                 // continuity check and keeps its count.
                                 if (output.AlarmStartTime != output.AlarmEndTime)
@@ -275,8 +275,8 @@ namespace Zentelix.EsPlugin.SmartLibrary.ControlLibrary
                                 sql = @"SELECT COUNT(*) FROM OutlookInfo WHERE DeviceID = @DeviceID AND RecordDateTime >= @S1 AND RecordDateTime <= @S2;";
                                 // Counts readings from one to three AlarmUnits after the first
                                 // oversized reading, to tell a continuous series from a broken
-                                // one.
-                                var count = con.Query<int>(sql, new {DeviceID = setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)}).FirstOrDefault();
+                                // one; a series younger than one unit counts from its start.
+                                var count = con.Query<int>(sql, new {DeviceID = setting.DeviceID, S1 = output.AlarmStartTime.AddMinutes(diffUnit), S2 = output.AlarmStartTime.AddMinutes(setting.AlarmUnit * 3)}).FirstOrDefault();
                                 if (output.AlarmStartTime != output.AlarmEndTime)
                                 {
                                     if (count > 0)
