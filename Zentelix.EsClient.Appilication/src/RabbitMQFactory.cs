@@ -87,14 +87,15 @@ namespace Zentelix.EsClient.Appilication
 
         public static void InitEventingBasicConsumer()
         {
+            // Re-entry guard so that a second caller returns at once instead of building a
+            // parallel connection. It stands outside the try, so that return leaves the flag to
+            // the caller that is connecting.
+            if (_isConnecting)
+            {
+                return;
+            }
             try
             {
-                // Re-entry guard so that a second caller returns at once instead of building a
-                // parallel connection.
-                if (_isConnecting)
-                {
-                    return;
-                }
                 // Cleanup must run before the flag is set, because Cleanup returns early while
                 // _isConnecting is true.
                 Cleanup();

@@ -27,25 +27,45 @@ namespace Zentelix.EsClient.Appilication
         #region internal Method
         internal static void SaveConsumeRecord(ConsumeRecordList consumeRecordList)
         {
-            // If the current file has been deleted, for example by log cleanup, writing goes to a
-            // fresh file instead.
-            if (!File.Exists(_recordFileName))
-                _recordFileName = GetDetailFileName();
-
+            // The file name check, the write and the rollover run under one lock, so concurrent
+            // saves never write to a file another save is switching away from.
             lock (lockObj)
             {
+                // If the current file has been deleted, for example by log cleanup, writing goes
+                // to a fresh file instead.
+                if (!File.Exists(_recordFileName))
+                    _recordFileName = GetDetailFileName();
+
                 // Each call rewrites the entire file with the full list, so the file reflects the
                 // list's current contents.
                 File.WriteAllText(_recordFileName, SerializationUtils.XmlSerialize(consumeRecordList));
-            }
 
-            // After 1000 records the list is emptied and writing moves to a new file, so the full
-            // file is kept as it is.
-            if (consumeRecordList.ConsumeRecords.Count >= 1000)
-            {
-                consumeRecordList.ConsumeRecords.Clear();
-                _recordFileName = GetDetailFileName();
+                // After 1000 records the list is emptied and writing moves to a new file, so the
+                // full file is kept as it is.
+                if (consumeRecordList.ConsumeRecords.Count >= 1000)
+                {
+                    consumeRecordList.ConsumeRecords.Clear();
+                    _recordFileName = GetDetailFileName();
+                }
             }
+        }
+
+        /// <summary>
+        /// The records of the file that writing continues in, so that the first save of a new run
+        /// keeps the earlier run's records in that file.
+        /// </summary>
+        internal static ConsumeRecordList LoadConsumeRecord()
+        {
+            try
+            {
+                if (File.Exists(_recordFileName))
+                    return SerializationUtils.XmlDeserializeFromFile<ConsumeRecordList>(_recordFileName);
+            }
+            catch (Exception ex)
+            {
+                ExceptionLog("RemoteMessageConsumeHelper LoadConsumeRecord Failed", ex);
+            }
+            return new ConsumeRecordList();
         }
         #endregion
 

@@ -28,7 +28,7 @@ namespace Zentelix.EsClient.Appilication
         /// In-memory list of handled session ids, used to drop messages that arrive again with the
         /// same session.
         /// </summary>
-        private ConsumeRecordList _consumeRecordList = new ConsumeRecordList();
+        private ConsumeRecordList _consumeRecordList = RemoteMessageConsumeHelper.LoadConsumeRecord();
 
         /// <summary>
         /// Appended after each saved result so that several records in one file can be split apart

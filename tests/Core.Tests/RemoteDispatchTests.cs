@@ -84,11 +84,21 @@ namespace Core.Tests
         {
             using (var root = new ClientRoot())
             {
+                string session = null;
                 WithService(root, service =>
                 {
-                    var session = Send("TestUploadData", CommunicationType.Async, "20260101120000.50");
+                    session = Send("TestUploadData", CommunicationType.Async, "20260101120000.50");
                     Assert.True(WaitFor(() => root.Requests("/api/upload/TestUploadData", "20260101120000.5").Length == 1));
                     Assert.Single(root.Requests(session, "ExcutePlugin"));
+                });
+                // After a restart the consume record file it continues keeps the first run's records.
+                WithService(root, service =>
+                {
+                    var again = Send("TestUploadData", CommunicationType.Async, "20260101120100.50");
+                    Assert.True(WaitFor(() => root.Requests(again, "ExcutePlugin").Length == 1));
+                    var records = File.ReadAllText(Directory.GetFiles(Path.Combine(PathUtils.PluginExecuteRecordPath, "ConsumeMessage")).Single());
+                    Assert.Contains(session, records);
+                    Assert.Contains(again, records);
                 });
             }
         }
@@ -106,6 +116,37 @@ namespace Core.Tests
                     Assert.Contains("is null", root.Requests(unregistered, "ResponseFromEsclient")[0]);
                     Assert.Empty(root.Requests(tampered));
                 });
+            }
+        }
+
+        [Fact]
+        public void ASecondConnectWhileOneIsUnderwayLeavesItAlone()
+        {
+            // a broker address that accepts connections and never answers the AMQP handshake
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            int accepted = 0;
+            new Thread(() => { try { while (true) { silent.AcceptTcpClient(); Interlocked.Increment(ref accepted); } } catch { } }) { IsBackground = true }.Start();
+            RabbitMQFactory.MQ_Host = "127.0.0.1";
+            RabbitMQFactory.MQ_Port = ((System.Net.IPEndPoint)silent.LocalEndpoint).Port;
+            RabbitMQFactory.QueueName = RabbitMQFactory.RoutingKey = "silent";
+            var first = new Thread(RabbitMQFactory.InitEventingBasicConsumer);
+            using (new ClientRoot())
+            try
+            {
+                first.Start();
+                Assert.True(WaitFor(() => accepted == 1));
+                RabbitMQFactory.InitEventingBasicConsumer();
+                RabbitMQFactory.InitEventingBasicConsumer();
+                Thread.Sleep(500);
+                Assert.Equal(1, accepted);
+            }
+            finally
+            {
+                first.Join();
+                silent.Stop();
+                RabbitMQFactory.MQ_Host = EsCloudUrlUtils.MqDefaultHost;
+                RabbitMQFactory.MQ_Port = EsCloudUrlUtils.MqDefaultPort;
             }
         }
 
