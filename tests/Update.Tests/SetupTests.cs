@@ -49,6 +49,22 @@ namespace Update.Tests
 
         private string Version(string name) => Path.Combine(_dir, "root", name);
 
+        /// <summary>Runs 1.0.0.0003's Setup.exe over 1.0.0.0002 and returns its exit code.</summary>
+        private int RunSetup()
+        {
+            var info = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\"", Path.Combine(Version("1.0.0.0003"), "Setup.exe"), Version("1.0.0.0002"), Version("1.0.0.0003")))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            using (var setup = Process.Start(info))
+            {
+                setup.StandardOutput.ReadToEnd();
+                Assert.True(setup.WaitForExit(120000));
+                return setup.ExitCode;
+            }
+        }
+
         [Fact]
         public void SetupReplacesTheServiceWithTheNewVersionAndPrunesOldFolders()
         {
@@ -66,17 +82,7 @@ namespace Update.Tests
                 installer.Install(new Hashtable());
             }
 
-            var info = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\"", Path.Combine(Version("1.0.0.0003"), "Setup.exe"), Version("1.0.0.0002"), Version("1.0.0.0003")))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            };
-            using (var setup = Process.Start(info))
-            {
-                setup.StandardOutput.ReadToEnd();
-                Assert.True(setup.WaitForExit(120000));
-                Assert.Equal(0, setup.ExitCode);
-            }
+            Assert.Equal(0, RunSetup());
 
             string log = File.ReadAllText(Directory.GetFiles(Path.Combine(_dir, "root", "Logs"), "Update.log", SearchOption.AllDirectories)[0]);
             Assert.Contains("ImagePath=" + Path.Combine(Version("1.0.0.0003"), ServiceExe), File.ReadAllText(Path.Combine(_dir, "services", ServiceName + ".service")));
@@ -102,16 +108,7 @@ namespace Update.Tests
             }
             File.WriteAllText(Path.Combine(_dir, "services", OldServiceName + ".service"), "ImagePath=" + Path.Combine(Version("legacy"), ServiceExe));
 
-            var info = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\"", Path.Combine(Version("1.0.0.0003"), "Setup.exe"), Version("1.0.0.0002"), Version("1.0.0.0003")))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            };
-            using (var setup = Process.Start(info))
-            {
-                setup.StandardOutput.ReadToEnd();
-                Assert.True(setup.WaitForExit(120000));
-            }
+            RunSetup();
             Assert.Equal(ServiceControllerStatus.Running, new ServiceController(OldServiceName).Status);
         }
     }
